@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class LayerManager : MonoBehaviour {
+
+	void Start () {
+	
+	}
+	
+	void Update () {
+	
+	}
+}

@@ -1,0 +1,28 @@
+using UnityEngine;
+
+public class LongGlassPlatform : PlatformProperties {
+	tk2dSprite[] platformLayers = new tk2dSprite[1];
+	Color[] platformColors = new Color[1];
+
+	void Awake(){
+		platformLayers = GetComponentsInChildren<tk2dSprite>();
+		SetPlatformColors();
+	}
+
+	void SetPlatformColors(){
+		platformColors[0] = ColorSchemes.colorSchemes.GetColor("glass",false);
+		platformLayers[0].color = platformColors[0];
+	}
+
+	public void ChangeAllLayerColors(string newName){
+		for(int i=0; i<platformLayers.Length; i++){
+			platformLayers[i].color = ColorSchemes.colorSchemes.GetColor(newName,false);
+		}
+	}
+
+	public void Transitioning(float lerp){
+		for(int i=0; i<platformLayers.Length; i++){
+			platformLayers[i].color = Color.Lerp(BkgBlurAndGradient.instance.GradientEndColor, platformColors[i], lerp);
+		}
+	}
+}

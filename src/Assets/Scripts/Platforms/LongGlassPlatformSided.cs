@@ -1,0 +1,32 @@
+using UnityEngine;
+
+public class LongGlassPlatformSided : PlatformProperties {
+	tk2dSprite[] platformLayers = new tk2dSprite[2];
+	Color[] platformColors;
+
+	void Awake(){
+		platformLayers = GetComponentsInChildren<tk2dSprite>();
+		SetPlatformColors();
+	}
+
+	void SetPlatformColors(){
+		platformColors = new Color[]{ColorSchemes.colorSchemes.GetColor("glass",false),
+									ColorSchemes.colorSchemes.GetColor("glass",false)
+									};
+
+		platformLayers[0].color = platformColors[0];
+		platformLayers[1].color = platformColors[1];
+	}
+
+	public void ChangeAllLayerColors(string newName){
+		for(int i=0; i<platformLayers.Length; i++){
+			platformLayers[i].color = ColorSchemes.colorSchemes.GetColor(newName,false);
+		}
+	}
+
+	public void Transitioning(float lerp){
+		for(int i=0; i<platformLayers.Length; i++){
+			platformLayers[i].color = Color.Lerp(BkgBlurAndGradient.instance.GradientEndColor, platformColors[i], lerp);
+		}
+	}
+}

@@ -1,0 +1,106 @@
+using UnityEngine;
+using System.Collections;
+using WellaTia;
+using System.Collections.Generic;
+
+public class RocketPlatform : PlatformProperties
+{
+  private PlatformRocket platformRocket;
+  private tk2dSprite[] platformLayers = new tk2dSprite[4];
+  private Color[] platformColors = new Color[4];
+
+
+  void Awake()
+  {
+    platformLayers = GetComponentsInChildren<tk2dSprite>();
+    SetPlatformColors();
+    Helpers.SortLayers(platformLayers);
+    platformRocket = GetComponent<PlatformRocket>();
+  }
+
+
+  void SetPlatformColors()
+  {
+    platformColors = new Color[]
+      {
+        Color.clear,
+        ColorSchemes.colorSchemes.GetColor("platformLayer02"),
+        ColorSchemes.colorSchemes.GetColor("platformLayer03"),
+        ColorSchemes.colorSchemes.GetColor("platformLayer02")
+      };
+
+    for(int i = 0; i < platformLayers.Length; i++)
+    {
+      platformLayers[i].color = platformColors[i];
+    }
+  }
+
+
+  public void ChangeLayerColor(int layerIndex, string newColor)
+  {
+    platformLayers[layerIndex].color = ColorSchemes.colorSchemes.GetColor(newColor);
+  }
+
+
+  public void ChangeAllLayerColors(string newColor)
+  {
+    for(int i = 0; i < platformLayers.Length; i++)
+    {
+      platformLayers[i].color = ColorSchemes.colorSchemes.GetColor(newColor);
+    }
+  }
+
+
+  public void Transitioning(float lerp)
+  {
+    for(int i = 1; i < platformLayers.Length; i++)
+    {
+      platformLayers[i].color = Color.Lerp(BkgBlurAndGradient.instance.GradientEndColor, platformColors[i], lerp);
+    }
+  }
+
+
+  public void OnExplode()
+  {
+    platformLayers[2].color = Color.clear;
+    platformLayers[3].color = Color.clear;
+    platformLayers[0].color = ColorSchemes.colorSchemes.GetColor("explosions");
+    Helpers.SpriteAlpha(platformLayers[0], .4f);
+    iTween.ScaleTo(platformLayers[0].gameObject, iTween.Hash("scale", new Vector3(16, 16, 1), "time", .25f, "easetype", iTween.EaseType.easeOutQuad, "onupdate", "ExplodeUpdate", "onupdatetarget", gameObject));
+    StartCoroutine("ExplodeSpriteFlash");
+  }
+
+
+  void ExplodeUpdate()
+  {
+    Helpers.SpriteAlpha(platformLayers[0], Mathf.Lerp(.4f, .01f, Mathf.InverseLerp(1, 16, platformLayers[0].transform.localScale.x)));
+  }
+
+
+  IEnumerator ExplodeSpriteFlash()
+  {
+    TimerManager.CreateTimer(StopFlash, 500);
+    int toggle = -1;
+
+    while(platformRocket.Exploding)
+    {
+      toggle = toggle * -1;
+      platformLayers[1].color = ColorSchemes.colorSchemes.GetColor(toggle == -1 ? "darkDust" : "warp");
+      yield return new WaitForSeconds(.05f);
+    }
+  }
+
+
+  void StopFlash()
+  {
+    StopCoroutine("ExplodeSpriteFlash");
+    platformLayers[1].color = Color.clear;
+  }
+
+
+  public void ResetToStartPoint()
+  {
+    platformLayers[0].transform.localScale = Vector3.one;
+    platformLayers[0].color = platformColors[0];
+  }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class FixedCameraScript : MonoBehaviour {
+
+	public float scaleAmount = 1.25f;
+}
