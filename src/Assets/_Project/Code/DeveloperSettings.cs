@@ -5,11 +5,12 @@ using System.Collections.Generic;
 public class DeveloperSettings {
 
     //Game Settings
-    public enum TargetPlatform { Standalone, Steam, PS4, XBO };
+    public enum TargetPlatform { Standalone, Steam, PS4, XBO, DEBUG, Both, Android, PC = Standalone };
     public static string version = "01.05";
     public static float goldenNumber = 0.062f;
     public static float spawnDelay = 750f;
     public static int numberOfStages = 5;
+    public static int numberOfRunsPerStage = 13;
     public static bool loadingEnabled = true;
 	public static bool savingEnabled = true;
 	public static Vector2 unlockedRuns = new Vector2 (0, 1);

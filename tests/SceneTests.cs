@@ -1,0 +1,21 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+public class SceneTests : World
+{
+	[Fact]
+	public void LoadGameplayLeavesLoadingAndGameplayLoadedWithGameplayActive () {
+		SceneManager.Add ("loading", () => { });
+		SceneManager.Add ("gameplay", () => { });
+		GameplaySceneLoader loader = new GameObject ("loader").AddComponent<GameplaySceneLoader> ();
+
+		loader.LoadGameplay ();
+		Engine.Seconds (1f);
+
+		Assert.Equal (2, SceneManager.sceneCount);
+		Assert.Equal ("loading", SceneManager.GetSceneAt (0).name);
+		Assert.Equal ("gameplay", SceneManager.GetActiveScene ().name);
+		Assert.True (GameplaySceneLoader.instance);
+	}
+}
