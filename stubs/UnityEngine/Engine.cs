@@ -316,11 +316,20 @@ namespace UnityEngine
 		static void CopyFields (Object from, Object to, Dictionary<Object, Object> map) {
 			for (Type t = from.GetType (); t != typeof (MonoBehaviour) && t != typeof (Behaviour) && t != typeof (Component); t = t.BaseType) {
 				foreach (FieldInfo f in t.GetFields (BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
-					if (f.IsInitOnly || f.IsNotSerialized || typeof (Delegate).IsAssignableFrom (f.FieldType)) { continue; }
-					bool serialized = t.Assembly == stubs || f.IsPublic || f.IsDefined (typeof (SerializeField), false);
+					if (f.IsInitOnly || f.IsDefined (typeof (NonSerializedAttribute), false) || typeof (Delegate).IsAssignableFrom (f.FieldType)) { continue; }
+					bool serialized = t.Assembly == stubs || (f.IsPublic || f.IsDefined (typeof (SerializeField), false)) && Serializable (f.FieldType);
 					if (serialized) { f.SetValue (to, CopyValue (f.GetValue (from), map)); }
 				}
 			}
+		}
+
+		// What Unity's serializer keeps: primitives, strings, enums, engine objects, structs, arrays and lists of them,
+		// and [Serializable] classes of the game's own.
+		static bool Serializable (Type t) {
+			if (t.IsArray) { return Serializable (t.GetElementType ()); }
+			if (t.IsGenericType && t.GetGenericTypeDefinition () == typeof (List<>)) { return Serializable (t.GetGenericArguments ()[0]); }
+			return t.IsValueType || t == typeof (string) || typeof (Object).IsAssignableFrom (t)
+				|| t.IsDefined (typeof (SerializableAttribute), false) && !(t.Namespace ?? "").StartsWith ("System");
 		}
 
 		static object CopyValue (object value, Dictionary<Object, Object> map) {
@@ -342,7 +351,7 @@ namespace UnityEngine
 				foreach (object item in (IList)value) { copy.Add (CopyValue (item, map)); }
 				return copy;
 			}
-			if (t.IsValueType || t.IsSerializable && t.Namespace != "System" && !(value is IEnumerable)) {
+			if (t.IsValueType || Serializable (t)) {
 				if (t.Namespace == "UnityEngine" && t.IsValueType) { return value; }
 				object copy = t.IsValueType ? value : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject (t);
 				foreach (FieldInfo f in t.GetFields (BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)) {
