@@ -30,6 +30,7 @@ namespace UnityEngine
 		/// <summary>Runs one frame.</summary>
 		public static void Frame () {
 			Time.Advance ();
+			Input.NewFrame ();
 			SceneManager.ProcessLoads ();
 			RunStarts ();
 			if (Time.timeScale > 0f) {
@@ -65,6 +66,7 @@ namespace UnityEngine
 			deferredAwake = null;
 			loadingScene = null;
 			Time.Reset ();
+			Input.Reset ();
 			SceneManager.Reset ();
 			PlayerPrefs.Reload ();
 		}
