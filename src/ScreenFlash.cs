@@ -1,4 +1,5 @@
 using UnityEngine;
+using System;
 
 public class ScreenFlash : MonoBehaviour 
 {
@@ -7,6 +8,10 @@ public class ScreenFlash : MonoBehaviour
 	private tk2dSprite flash;
 	int flashTicker;
 	int screenFlashSetting;
+	const float flashFadeTime = 0.5f;
+	Func<float, float> flashEasing;
+	float flashAlpha;
+	float flashFadeTimer;
 
 	// Use this for initialization
 	void Start () 
@@ -45,6 +50,15 @@ public class ScreenFlash : MonoBehaviour
 				Helpers.SpriteAlpha (flash, 0);
 			}
 		}
+		if (flashEasing != null)
+		{
+			// fade from the flash's alpha to 0 along the easing, on game time
+			flashFadeTimer += Time.deltaTime;
+			float t = Mathf.Clamp(flashFadeTimer / flashFadeTime, 0f, 1f);
+			Helpers.SpriteAlpha(flash, flashAlpha * (1f - flashEasing(t)));
+			if (t >= 1f)
+				flashEasing = null;
+		}
 	}
 
 	public void Flash(float alpha, int frames) 
@@ -53,6 +67,18 @@ public class ScreenFlash : MonoBehaviour
 			return;
 		Helpers.SpriteAlpha(flash, alpha);
 		flashTicker = frames;
+		flashEasing = null;
+	}
+
+	public void Flash(float alpha, Func<float, float> easing) 
+	{
+		if (Statistics.instance.ScreenFlashSetting == 0)
+			return;
+		Helpers.SpriteAlpha(flash, alpha);
+		flashTicker = 0;
+		flashAlpha = alpha;
+		flashFadeTimer = 0f;
+		flashEasing = easing;
 	}
 
 

@@ -43,8 +43,18 @@ namespace UnityEngine
 			stateTime = normalizedTime * ClipLength (stateName);
 		}
 
+		public AnimatorStateInfo GetCurrentAnimatorStateInfo (int layerIndex) {
+			return new AnimatorStateInfo { length = state == null ? 0f : ClipLength (state), normalizedTime = normalizedTime };
+		}
+
 		void Update () {
 			if (state != null) { stateTime += Time.deltaTime * speed; }
 		}
+	}
+
+	public struct AnimatorStateInfo
+	{
+		public float length;
+		public float normalizedTime;
 	}
 }

@@ -192,7 +192,10 @@ namespace UnityEngine
 		static void Step (Running r) {
 			while (!r.done) {
 				IEnumerator top = r.stack.Peek ();
-				if (!top.MoveNext ()) {
+				bool more;
+				try { more = top.MoveNext (); }
+				catch (Exception e) { Debug.LogException (e); r.done = true; coroutines.Remove (r); return; }
+				if (!more) {
 					r.stack.Pop ();
 					if (r.stack.Count == 0) { r.done = true; coroutines.Remove (r); }
 					continue;
@@ -403,10 +406,14 @@ namespace UnityEngine
 		}
 
 		/// <summary>Calls the method if the target has it; a method that returns IEnumerator runs as a coroutine.</summary>
+		/// <summary>An exception is logged and the caller goes on, as in Unity.</summary>
 		internal static bool Call (Component target, string name, object value, bool coroutine) {
 			if (Find (target.GetType (), name) == null) { return false; }
-			object result = Invoke (target, name, value);
-			if (result is IEnumerator && target is MonoBehaviour) { Engine.StartCoroutine ((MonoBehaviour)target, (IEnumerator)result, name); }
+			try {
+				object result = Invoke (target, name, value);
+				if (result is IEnumerator && target is MonoBehaviour) { Engine.StartCoroutine ((MonoBehaviour)target, (IEnumerator)result, name); }
+			}
+			catch (Exception e) { Debug.LogException (e); }
 			return true;
 		}
 	}

@@ -45,6 +45,11 @@ namespace UnityEngine
 			if (go) { go.SetScene (Engine.dontDestroyOnLoad); }
 		}
 
+		public static T[] FindObjectsOfType<T> () where T : Object {
+			return Engine.gameObjects.Where (g => !g.isAsset && g.activeInHierarchy)
+				.SelectMany (g => g.components.OfType<T> ()).Where (c => c).ToArray ();
+		}
+
 		public static T Instantiate<T> (T original) where T : Object {
 			return (T)Engine.Clone (original, null);
 		}

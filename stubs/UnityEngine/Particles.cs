@@ -19,6 +19,7 @@ namespace UnityEngine
 
 		public void Play () { playing = true; }
 		public void Stop () { playing = false; }
+		public void Pause () { playing = false; }
 		public void Clear () { emitted = 0; }
 		public void Emit (int count) { emitted += count; }
 

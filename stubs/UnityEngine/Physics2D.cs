@@ -25,7 +25,7 @@ namespace UnityEngine
 		}
 	}
 
-	/// <summary>Mass 1; gravity is (0, -9.81) times gravityScale; angularVelocity in degrees per second.</summary>
+	/// <summary>Gravity is (0, -9.81) times gravityScale; angularVelocity in degrees per second.</summary>
 	public sealed class Rigidbody2D : Component
 	{
 		internal Vector2 force;
@@ -33,6 +33,8 @@ namespace UnityEngine
 		public Vector2 velocity { get; set; }
 		public float angularVelocity { get; set; }
 		public float gravityScale { get; set; } = 1f;
+		public float mass { get; set; } = 1f;
+		public float drag { get; set; }
 		public bool freezeRotation { get; set; }
 		public RigidbodyInterpolation2D interpolation { get; set; }
 
@@ -42,7 +44,7 @@ namespace UnityEngine
 		public void AddForce (Vector2 force) { this.force = this.force + force; }
 
 		internal void Move (float dt) {
-			velocity = velocity + new Vector2 (0f, -9.81f * gravityScale * dt) + force * dt;
+			velocity = (velocity + new Vector2 (0f, -9.81f * gravityScale * dt) + force * (dt / mass)) * (1f / (1f + dt * drag));
 			force = Vector2.zero;
 			transform.position = transform.position + (Vector3)(velocity * dt);
 			if (!freezeRotation && angularVelocity != 0f) {

@@ -864,7 +864,7 @@ public class PlayerScript : MonoBehaviour
 			PauseAnimations();
 
 			TimerManager.CreateTimer(ResumeAnimations, 250);
-			TimerManager.CreateTimer(KillPlayer, 250);
+			TimerManager.CreateTimer(() => KillPlayer(), 250);
 
 		}
 		mHingeJoint2D.enabled = false;

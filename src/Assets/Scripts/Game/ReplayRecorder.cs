@@ -116,7 +116,7 @@ public class ReplayPlayer : MonoBehaviour
             {
                 if (Level.level.CurrentPlayer != null) Level.level.CurrentPlayer.GetComponent<PlayerScript>().ReplaySkip();
 
-                RunCompleteScreen.runCompleteScreen.Display();
+                RunCompleteScreen.runCompleteScreen.Display(new bool[0], false, false);
 
                 if (ghosts.Count > 0)
                 {

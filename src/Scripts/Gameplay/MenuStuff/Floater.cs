@@ -226,8 +226,8 @@ public class Floater : MonoBehaviour
         // move the body of float based on its variables
         if (playerDrifts) {
             // get reaction from each ease
-            myRotationSpeed.GetEased();
-            myDistance.GetEased();
+            myRotationSpeed.GetEased(0.1f);
+            myDistance.GetEased(0.02f);
 
             // affect angle
             myAngle -= myRotationSpeed.Eased;

@@ -1,0 +1,582 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+// The game's prefabs, built in code (Unity kept them as prefab assets): the templates Level instantiates by name
+// (Level.levelDataPrefabs, keyed through Resources/levelDataReplaceIndex) and the prefabs their scripts hold.
+// Built inside Engine.Asset, so they are in no scene and get no messages. Sizes are world units (the game's
+// pixels times DeveloperSettings.goldenNumber); a sprite is a tk2dSprite on a MeshRenderer, as tk2d draws it.
+// PlayerScript and PlayerBody read ColorSchemes.colorSchemes in their field initialisers: build after its Awake.
+public static class Composition {
+
+	const int playerLayer = 8;		// a layer outside the player's ray mask (9 = layers 0 and 3) and not Ignore Raycast
+	const int ignoreRaycast = 2;
+	static readonly Vector2 shortSize = new Vector2 (3f, 1.1f);
+	static readonly Vector2 longSize = new Vector2 (6.11f, 1.1f);	// PlatformTimedSpikey.DisableSpikey's size
+	static readonly Vector2 xLongSize = new Vector2 (9f, 1.1f);
+
+	public static List<GameObject> LevelPrefabs () {
+		return Engine.Asset (() => new List<GameObject> {
+			Player (), EndPoint (), LightShafts (), WaypointLine (), WaypointSpinner (),
+			Plain<ShortPlatform> ("shortPlatform", shortSize, 4, false, "Layers"),
+			Plain<ShortPlatform> ("shortExplodePlatform", shortSize, 4, true, "Layers"),
+			Plain<LongPlatform> ("longPlatform", longSize, 4, false, "Layers"),
+			Plain<XLongPlatform> ("xLongPlatform", xLongSize, 3, false, null),
+			Plain<LightShortPlatform> ("lightShortPlatform", shortSize, 2, false, null),
+			Plain<LightShortPlatformSided> ("lightShortPlatformSided", shortSize, 3, false, null),
+			Plain<LightLongPlatform> ("lightLongPlatform", longSize, 2, false, null),
+			Plain<LightLongPlatformSided> ("lightLongPlatformSided", longSize, 3, false, null),
+			Console ("consoleShortPlatform", true), Console ("consoleLongPlatform", false),
+			Exploder (), Spinner (), SpinnerShort (), SpikeySpinner (), Rocket (),
+			Pusher<ShortPusherPlatform> ("shortPusherPlatform", shortSize), Pusher<LongPusherPlatform> ("longPusherPlatform", longSize),
+			Glass<ShortGlassPlatform> ("shortGlassPlatform", shortSize, 1), Glass<ShortGlassPlatformSided> ("shortGlassPlatformSided", shortSize, 2),
+			Glass<LongGlassPlatform> ("longGlassPlatform", longSize, 1), Glass<LongGlassPlatformSided> ("longGlassPlatformSided", longSize, 2),
+			OnOff (), TimedSpikey (), Blaster (), Clamps (), Bounce (),
+			PlainSpikey (), SpikeyLaser (), SpikeyTurret (), Follow (), BlastGate (), BigShape (), Gameboy (),
+			DirectionSign ("directionSign1", 0, 1), DirectionSign ("directionSign2", 1, 2)
+		});
+	}
+
+	// ---- the prefabs the gameplay scene's singletons hold ----
+
+	// FloatingTextPool.floatingTextPrefab (its UIText needs an id Language knows until Emit sets one)
+	public static GameObject FloatingText () {
+		return Engine.Asset (() => {
+			GameObject go = Node ("Floating Text", null);
+			go.AddComponent<Animator> ();
+			GameObject text = Node ("Text", go.transform);
+			text.AddComponent<TextMesh> ().fontSize = 128;
+			text.AddComponent<UIText> ().id = "Jump1";
+			return go;
+		});
+	}
+
+	// GridParticles.pixel
+	public static GameObject GridPixel () {
+		return Engine.Asset (() => {
+			GameObject go = Node ("Grid Pixel", null);
+			Sprite ("Pixel", go.transform);
+			go.AddComponent<GridPixel> ();
+			return go;
+		});
+	}
+
+	// AudioManager.defaultAudioSourcePrefab and musicAudioSourcePrefab
+	public static GameObject AudioSource () {
+		return Engine.Asset (() => {
+			GameObject go = Node ("Audio Source", null);
+			go.AddComponent<AudioSource> ();
+			go.AddComponent<AudioObject> ();
+			return go;
+		});
+	}
+
+	// BackgroundParticleManager.prefab
+	public static GameObject BackgroundParticle () {
+		return Engine.Asset (() => {
+			GameObject go = Node ("Background Particle", null);
+			go.AddComponent<MeshRenderer> ();
+			go.AddComponent<tk2dTiledSprite> ();
+			go.AddComponent<BackgroundParticle> ();
+			return go;
+		});
+	}
+
+	// DataLineManager.prefab
+	public static GameObject DataLine () {
+		return Engine.Asset (() => {
+			GameObject go = Node ("Data Line", null);
+			go.AddComponent<MeshRenderer> ();
+			go.AddComponent<tk2dSlicedSprite> ();
+			return go;
+		});
+	}
+
+	// ---- building blocks ----
+
+	static GameObject Node (string name, Transform parent) {
+		GameObject go = new GameObject (name);
+		if (parent != null) { go.transform.SetParent (parent, false); }
+		return go;
+	}
+
+	static tk2dSprite Sprite (string name, Transform parent) {
+		GameObject go = Node (name, parent);
+		go.AddComponent<MeshRenderer> ();
+		return go.AddComponent<tk2dSprite> ();
+	}
+
+	static tk2dSpriteAnimator Animated (string name, Transform parent) {
+		return Sprite (name, parent).gameObject.AddComponent<tk2dSpriteAnimator> ();
+	}
+
+	static Transform Layers (Transform parent, int count) {
+		for (int i = 1; i <= count; i++) { Sprite ("Layer0" + i, parent); }
+		return parent;
+	}
+
+	static ParticleSystem Particles (string name, Transform parent) {
+		return Node (name, parent).AddComponent<ParticleSystem> ();
+	}
+
+	// the explosion particles with the two sub-emitters PlatformExplode, PlatformRocket and Spikey colour
+	static void ExplodeParticles (Transform parent) {
+		Transform p = Particles ("Platform Explode Particles", parent).transform;
+		Particles ("SubEmitter 1", p);
+		Particles ("SubEmitter 2", p);
+	}
+
+	static Rigidbody2D Body (GameObject go) {
+		Rigidbody2D rb = go.AddComponent<Rigidbody2D> ();
+		rb.gravityScale = 0f;
+		return rb;
+	}
+
+	static BoxCollider2D Box (GameObject go, Vector2 size, bool trigger) {
+		BoxCollider2D box = go.AddComponent<BoxCollider2D> ();
+		box.size = size;
+		box.isTrigger = trigger;
+		return box;
+	}
+
+	static CircleCollider2D Circle (GameObject go, float radius, bool trigger) {
+		CircleCollider2D circle = go.AddComponent<CircleCollider2D> ();
+		circle.radius = radius;
+		circle.isTrigger = trigger;
+		return circle;
+	}
+
+	// A platform: its skin class, a body the player's joint holds and kicks back, and its box. Unity serialises
+	// empty arrays where the scripts read Length.
+	static T Platform<T> (string name, Vector2 size) where T : PlatformProperties, new () {
+		GameObject go = Node (name, null);
+		T props = go.AddComponent<T> ();
+		props.linkedTo = new int[0];
+		props.deathSides = new string[0];
+		Rigidbody2D rb = Body (go);
+		rb.mass = 25f;
+		rb.drag = 2f;
+		Box (go, size, false);
+		return props;
+	}
+
+	static PlatformExplode.PlatformExplodeCounterSprites Counter (Transform parent) {
+		tk2dClippedSprite sprite = Node ("Counter", parent).AddComponent<tk2dClippedSprite> ();
+		sprite.gameObject.AddComponent<MeshRenderer> ();
+		PlatformExplode.PlatformExplodeCounterSprites counter = new PlatformExplode.PlatformExplodeCounterSprites ();
+		counter.sprite = sprite;
+		counter.resizeType = PlatformExplode.PlatformExplodeCounterSprites.ResizeType.ClipWidth;
+		return counter;
+	}
+
+	static PlatformExplode Explodes (GameObject go) {
+		PlatformExplode explode = go.AddComponent<PlatformExplode> ();
+		explode.explodeCounterSprites.Add (Counter (go.transform));
+		ExplodeParticles (go.transform);
+		return explode;
+	}
+
+	// ---- platforms ----
+
+	// short and long platforms keep their 4 layers under "Layers"; those that explode do so 2 s after the landing
+	static GameObject Plain<T> (string name, Vector2 size, int layers, bool explodes, string layersName) where T : PlatformProperties, new () {
+		T props = Platform<T> (name, size);
+		Layers (layersName == null ? props.transform : Node (layersName, props.transform).transform, layers);
+		if (explodes) { Explodes (props.gameObject); }
+		return props.gameObject;
+	}
+
+	static GameObject Console (string name, bool isShort) {
+		ConsolePlatform props = Platform<ConsolePlatform> (name, isShort ? shortSize : longSize);
+		props.isShort = isShort;
+		props.lightControllerPrefab = LightController ();
+		Layers (Node ("Main Layers", props.transform).transform, 4);
+		Explodes (props.gameObject);
+		Transform terminal = Node ("Terminal_1", Node ("Drop Sprites", props.transform).transform).transform;
+		Sprite ("Base", terminal).SetSprite ("consoleLayer01");
+		Sprite ("Screen", terminal).SetSprite ("consoleLayer02");
+		Sprite ("Text", terminal).SetSprite ("consoleText");
+		props.gameObject.AddComponent<PlatformSpritesDrop> ();
+		return props.gameObject;
+	}
+
+	// ConsolePlatform.lightControllerPrefab
+	static GameObject LightController () {
+		GameObject go = Node ("Platform Light Controller", null);
+		go.AddComponent<PlatformLightController> ();
+		for (int i = 1; i <= 2; i++) {
+			GameObject light = Node ("PlatformLight" + i, go.transform);
+			light.AddComponent<PlatformLights> ();
+			Sprite ("Light", light.transform);
+			Sprite ("Glow", light.transform);
+		}
+		return go;
+	}
+
+	// a bomb: once landed on it counts down whether or not the player stays
+	static GameObject Exploder () {
+		ExploderPlatform props = Platform<ExploderPlatform> ("exploderPlatform", shortSize);
+		Layers (props.transform, 3);
+		Animated ("Layer04", props.transform);
+		PlatformExplode explode = Explodes (props.gameObject);
+		explode.explodeWhilstVacent = true;
+		explode.explodeTime = 1.5f;
+		return props.gameObject;
+	}
+
+	static GameObject Spinner () {
+		SpinnerPlatform props = Platform<SpinnerPlatform> ("spinnerPlatform", shortSize);
+		Layers (props.transform, 4);
+		props.gameObject.AddComponent<PlatformSpin> ();
+		Explodes (props.gameObject);
+		return props.gameObject;
+	}
+
+	static GameObject SpinnerShort () {
+		SpinnerShortPlatform props = Platform<SpinnerShortPlatform> ("spinnerShortPlatform", shortSize);
+		Layers (props.transform, 3);
+		props.gameObject.AddComponent<PlatformSpin> ();
+		return props.gameObject;
+	}
+
+	// sides and the deadly face, flipped on every jump (bottom first, as PlatformFlipOnJump's dir -1 gives)
+	static GameObject SpikeySpinner () {
+		SpikeySpinnerPlatform props = Platform<SpikeySpinnerPlatform> ("spikeySpinnerPlatform", shortSize);
+		props.deathSides = new string[] { "left", "right", "bottom" };
+		Layers (props.transform, 4);
+		props.gameObject.AddComponent<PlatformFlipOnJump> ();
+		return props.gameObject;
+	}
+
+	static GameObject Rocket () {
+		RocketPlatform props = Platform<RocketPlatform> ("rocketPlatform", shortSize);
+		props.isRocket = true;
+		ExplodeParticles (Layers (Node ("Layers", props.transform).transform, 4));
+		Particles ("Rocket Particle System", props.transform);
+		Particles ("Rocket Particle System2", props.transform);
+		props.gameObject.AddComponent<PlatformRocket> ();
+		return props.gameObject;
+	}
+
+	static GameObject Pusher<T> (string name, Vector2 size) where T : PlatformProperties, new () {
+		T props = Platform<T> (name, size);
+		Layers (props.transform, 3);
+		props.gameObject.AddComponent<PlatformPusher> ().trailPrefab = Node ("Pusher Trail", null).AddComponent<ParticleSystem> ().gameObject;
+		return props.gameObject;
+	}
+
+	// glass lets the player through until landed on (PlatformGlass.ResetToStartPoint sets the trigger back)
+	static GameObject Glass<T> (string name, Vector2 size, int layers) where T : PlatformProperties, new () {
+		T props = Platform<T> (name, size);
+		props.GetComponent<BoxCollider2D> ().isTrigger = true;
+		Layers (props.transform, layers);
+		props.gameObject.AddComponent<PlatformGlass> ();
+		return props.gameObject;
+	}
+
+	// a ghost (Ignore Raycast, trigger, not grabbable) until the player has passed through it
+	static GameObject OnOff () {
+		OnOffPlatform props = Platform<OnOffPlatform> ("onOffPlatform", longSize);
+		props.canBeGrabbed = false;
+		props.gameObject.layer = ignoreRaycast;
+		props.GetComponent<BoxCollider2D> ().isTrigger = true;
+		Layers (props.transform, 3);
+		props.gameObject.AddComponent<PlatformOnOff> ();
+		return props.gameObject;
+	}
+
+	// the first layer holds the spikes, shown only while spikey
+	static GameObject TimedSpikey () {
+		TimedSpikeyPlatform props = Platform<TimedSpikeyPlatform> ("timedSpikeyPlatform", longSize);
+		Layers (props.transform, 3);
+		props.transform.FindChild ("Layer01").GetComponent<MeshRenderer> ().enabled = false;
+		props.gameObject.AddComponent<PlatformTimedSpikey> ().explodeCounterSprites.Add (Counter (props.transform));
+		return props.gameObject;
+	}
+
+	// the blast barrel hides the player inside
+	static GameObject Blaster () {
+		PlatformProperties props = Platform<PlatformProperties> ("blaster1", new Vector2 (1.8f, 1.8f));
+		props.playerInvisible = true;
+		Layers (Node ("Body", props.transform).transform, 2);
+		Particles ("Blaster Particle Effect", props.transform);
+		props.gameObject.AddComponent<PlatformBlaster> ();
+		return props.gameObject;
+	}
+
+	// a minecart: on waypoints it waits for the landing (the flag is serialised, PlatformClamps sets it too late)
+	static GameObject Clamps () {
+		ShortPlatform props = Platform<ShortPlatform> ("clampPlatform", shortSize);
+		props.hasClamps = true;
+		props.waypointsPlayOnLand = true;
+		Layers (Node ("Main Layers", props.transform).transform, 4);
+		Animated ("Clamp Left", props.transform);
+		Animated ("Clamp Right", props.transform);
+		props.gameObject.AddComponent<PlatformClamps> ();
+		return props.gameObject;
+	}
+
+	static GameObject Bounce () {
+		LongPlatform props = Platform<LongPlatform> ("bouncePlatform", longSize);
+		Layers (Node ("Layers", props.transform).transform, 4);
+		props.gameObject.AddComponent<PlatformBounce> ();
+		return props.gameObject;
+	}
+
+	// ---- hazards ----
+
+	// Spikey colours 6 layers and plays the first animator; its collider is solid so that a rocket hits it
+	// (PlatformRocket.OnCollisionEnter2D), while the player's trigger circle still meets it
+	static GameObject Spikey (string name) {
+		GameObject go = Node (name, null);
+		go.AddComponent<Spikey> ();
+		Transform body = Node ("Body", go.transform).transform;
+		Animated ("Layer01", body);
+		for (int i = 2; i <= 6; i++) { Sprite ("Layer0" + i, body); }
+		ExplodeParticles (go.transform);
+		return go;
+	}
+
+	static GameObject PlainSpikey () {
+		GameObject go = Spikey ("spikey");
+		Circle (go, 1f, false);
+		return go;
+	}
+
+	// the beam leaves 0.75 along the laser's up: its box (off during the cast) stays inside that
+	static GameObject SpikeyLaser () {
+		GameObject go = Spikey ("spikeyLaser");
+		Box (go, new Vector2 (1.2f, 1.2f), false);
+		go.AddComponent<LineRenderer> ();
+		go.AddComponent<SpikeyLaser> ();
+		Particles ("Laser Particle Effect", go.transform);
+		Particles ("Laser Particle Effect End", go.transform);
+		Transform collide = Node ("Collide Sprites", go.transform).transform;
+		Sprite ("Collide Sprite 1", collide);
+		Sprite ("Collide Sprite 2", collide);
+		return go;
+	}
+
+	static GameObject SpikeyTurret () {
+		GameObject go = Spikey ("spikeyTurret");
+		Circle (go, 1f, false);
+		go.AddComponent<SpikeyTurret> ().ammoPrefab = Ammo ();
+		Transform body = go.transform.FindChild ("Body");
+		Particles ("Turret Particles", body);
+		Transform eye = Node ("Eye", body).transform;
+		eye.gameObject.AddComponent<SpikeyEyeScript> ();
+		Transform eyeBody = Node ("Body", eye).transform;
+		Sprite ("EyeWhite", eyeBody);
+		Sprite ("Pupil", eyeBody);
+		return go;
+	}
+
+	// SpikeyTurret.ammoPrefab
+	static GameObject Ammo () {
+		GameObject go = Node ("Ammo", null);
+		go.tag = "Ammo";
+		go.layer = ignoreRaycast;
+		go.AddComponent<Ammo> ();
+		Body (go);
+		Circle (go, 0.3f, true);
+		Sprite ("Sprite", go.transform);
+		return go;
+	}
+
+	// layers: circle, three body layers, then the eye back and its pupil
+	static GameObject Follow () {
+		GameObject go = Node ("follow1", null);
+		go.tag = "Follow";
+		Body (go);
+		Circle (go, 0.8f, true);
+		Layers (go.transform, 4);
+		Sprite ("Pupil", Sprite ("eyeBack", go.transform).transform);
+		Particles ("Particle System", go.transform);
+		ExplodeParticles (go.transform);
+		go.AddComponent<Follow> ();
+		return go;
+	}
+
+	static GameObject BlastGate () {
+		GameObject go = Node ("blastGate", null);
+		go.layer = ignoreRaycast;
+		Box (go, new Vector2 (1.5f, 4f), true);
+		Layers (go.transform, 2);
+		Particles ("Blaster Particle Effect", go.transform);
+		go.AddComponent<BlastGate> ();
+		return go;
+	}
+
+	// A background island (Level scales it by 215, so its parts are in 1/215ths): mesh layers, a blinking light
+	// and a laser between two points whose collider kills.
+	static GameObject BigShape () {
+		GameObject go = Node ("bigShape1", null);
+		go.tag = "bigShape";
+		for (int i = 1; i <= 4; i++) { Node ("Layer0" + i, go.transform).AddComponent<MeshRenderer> (); }
+		Sprite ("Glow", go.transform);
+		GameObject light = Node ("Light", go.transform);
+		light.transform.localPosition = new Vector3 (0.01f, 0.01f, 0f);
+		light.AddComponent<BigShapeLight> ();
+		Sprite ("Light Layer03", light.transform);
+		Sprite ("Glow", light.transform);
+		GameObject laser = Node ("Laser", go.transform);
+		for (int i = 1; i <= 2; i++) {
+			GameObject point = Node ("Point" + i, laser.transform);
+			point.transform.localPosition = new Vector3 (i == 1 ? -0.02f : 0.02f, -0.03f, 0f);
+			point.AddComponent<LineRenderer> ();
+			point.AddComponent<SpriteRenderer> ();
+		}
+		laser.AddComponent<BigShapeLaser> ();
+		GameObject beam = Node ("Laser Collider", laser.transform);
+		beam.layer = ignoreRaycast;
+		beam.transform.localPosition = new Vector3 (0f, -0.03f, 0f);
+		Box (beam, new Vector2 (0.04f, 0.002f), true);
+		beam.AddComponent<BigShapeLaserCollider> ();
+		return go;
+	}
+
+	static GameObject Gameboy () {
+		GameObject go = Node ("gameboy", null);
+		go.layer = ignoreRaycast;
+		Circle (go, 1f, true);
+		Layers (go.transform, 2);
+		for (int i = 1; i <= 2; i++) { Particles ("Note Particle System " + i, go.transform); }
+		for (int i = 1; i <= 4; i++) { Particles ("Collected Particle System " + i, go.transform); }
+		go.AddComponent<Gameboy> ();
+		return go;
+	}
+
+	// a tutorial hint shown from jump showAt to jump hideAt, only on its own level of the tutorial
+	static GameObject DirectionSign (string name, int showAt, int hideAt) {
+		GameObject go = Node (name, null);
+		Animated ("animation", go.transform);
+		DirectionSignScript sign = go.AddComponent<DirectionSignScript> ();
+		sign.showAt = showAt;
+		sign.hideAt = hideAt;
+		go.AddComponent<TutorialHint> ();
+		return go;
+	}
+
+	// ---- the level's furniture ----
+
+	static GameObject LightShafts () {
+		return Node ("LightShafts", null);
+	}
+
+	static GameObject WaypointLine () {
+		GameObject go = Node ("WaypointLine", null);
+		go.AddComponent<LineRenderer> ();
+		return go;
+	}
+
+	static GameObject WaypointSpinner () {
+		GameObject go = Node ("waypointSpinner", null);
+		Layers (go.transform, 2);
+		return go;
+	}
+
+	// The boss at the level's end: a trigger the player flies into, marked as the end point for aiming.
+	static GameObject EndPoint () {
+		GameObject go = Node ("endPoint1", null);
+		PlatformProperties props = go.AddComponent<PlatformProperties> ();
+		props.canBeGrabbed = false;
+		props.isEndPoint = true;
+		props.linkedTo = new int[0];
+		props.deathSides = new string[0];
+		Circle (go, 1.5f, true);
+
+		GameObject nanobyte = Node ("Nanobyte", go.transform);
+		nanobyte.AddComponent<NanobyteAnimation> ();
+		GameObject body = Node ("Body", nanobyte.transform);
+		body.AddComponent<BossBody> ();
+		GameObject inner = Node ("BodyInner", body.transform);
+		inner.AddComponent<BodyShake> ();
+		Sprite ("insideLayer", inner.transform);
+		Sprite ("middleLayer", inner.transform);
+		Sprite ("outerLayer", inner.transform);
+		GameObject eye = Node ("Eye", nanobyte.transform);
+		eye.AddComponent<BossEye> ();
+		Transform innerEye = Node ("InnerEye", eye.transform).transform;
+		GameObject container = Node ("Container", innerEye);
+		container.AddComponent<DepthMaskContainer> ();
+		foreach (string side in new string[] { "top", "right", "bottom", "left" }) { Node (side, container.transform); }
+		foreach (string part in new string[] { "white", "guyLiner", "pupil", "eyeBrow" }) { Sprite (part, innerEye); }
+
+		GameObject particles = Node ("BossParticles", go.transform);
+		particles.AddComponent<BossParticles> ();
+		Particles ("Boss Particle System", particles.transform);
+		GameObject floaters = Node ("Floaters", go.transform);
+		floaters.AddComponent<FloaterManager> ();
+		for (int i = 1; i <= 3; i++) { Floater ("Floater" + i, floaters.transform); }
+
+		EndPoint endPoint = go.AddComponent<EndPoint> ();
+		endPoint.animation = nanobyte;
+		go.AddComponent<EndPointScript> ();
+		return go;
+	}
+
+	// a captive Hopiko: shock and 7 animated player layers in its body, and a shield
+	static void Floater (string name, Transform parent) {
+		GameObject go = Node (name, parent);
+		Transform body = Node ("Body", go.transform).transform;
+		Sprite ("Shock", body);
+		for (int i = 1; i <= 7; i++) { Animated ("Layer" + i, body); }
+		Sprite ("Shield", go.transform);
+		go.AddComponent<Floater> ();
+	}
+
+	// ---- the player ----
+
+	// Tagged Player, with a trigger circle that meets hazards and triggers, a box for tap jumps, a hinge that
+	// holds it to the platform it grabbed (off until the first grab), and no gravity: it flies straight.
+	static GameObject Player () {
+		GameObject go = Node ("player1", null);
+		go.tag = "Player";
+		go.layer = playerLayer;
+		Body (go);
+		Circle (go, 0.5f, true);
+		Box (go, Vector2.one, false);
+		go.AddComponent<HingeJoint2D> ().enabled = false;
+
+		Transform body = Node ("Body", go.transform).transform;
+		for (int i = 1; i <= 7; i++) { Animated ("Layer0" + i, body); }
+		Sprite ("playerGlow", go.transform);
+		ParticleSystem trail = Particles ("TrailParticles", go.transform);
+		Particles ("TrailParticles2", trail.transform);
+		Particles ("TrailParticles3", trail.transform);
+		Sprite ("LockOn", go.transform);
+		Sprite ("Locator", go.transform);
+		Sprite ("Sprite", Node ("Aiming Arrow", go.transform).transform);
+
+		GameObject tail = PlayerTrailTail ();
+		PlayerTrail playerTrail = go.AddComponent<PlayerTrail> ();
+		playerTrail.tail = tail;
+		playerTrail.normalMaterial = tail.transform.FindChild ("Normal").GetComponent<TrailRenderer> ().material;
+		playerTrail.specialMaterial = tail.transform.FindChild ("Special").GetComponent<TrailRenderer> ().material;
+		playerTrail.drifterMaterial = new Material (playerTrail.specialMaterial);
+		PlayerFollowTrail follow = go.AddComponent<PlayerFollowTrail> ();
+		follow.tail = FollowTrailTail ();
+		follow.normalMaterial = playerTrail.normalMaterial;
+		follow.specialMaterial = playerTrail.specialMaterial;
+
+		go.AddComponent<PlayerBody> ();
+		go.AddComponent<PlayerScript> ().pixelSprite = Sprite ("Pixel", null).gameObject;
+		return go;
+	}
+
+	// PlayerTrail.tail: one jump's trail, normal or special
+	static GameObject PlayerTrailTail () {
+		GameObject go = Node ("Player Trail", null);
+		Node ("Normal", go.transform).AddComponent<TrailRenderer> ();
+		Node ("Special", go.transform).AddComponent<TrailRenderer> ();
+		go.AddComponent<PlayerTrailScript> ();
+		return go;
+	}
+
+	// PlayerFollowTrail.tail: five trails of random widths
+	static GameObject FollowTrailTail () {
+		GameObject go = Node ("Player Follow Trail", null);
+		for (int i = 1; i <= 5; i++) { Node ("Trail" + i, go.transform).AddComponent<TrailRenderer> (); }
+		go.AddComponent<FollowTrailRandomiser> ();
+		return go;
+	}
+}
