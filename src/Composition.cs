@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 // The game's prefabs, built in code (Unity kept them as prefab assets): the templates Level instantiates by name
 // (Level.levelDataPrefabs, keyed through Resources/levelDataReplaceIndex) and the prefabs their scripts hold.
@@ -578,5 +579,320 @@ public static class Composition {
 		for (int i = 1; i <= 5; i++) { Node ("Trail" + i, go.transform).AddComponent<TrailRenderer> (); }
 		go.AddComponent<FollowTrailRandomiser> ();
 		return go;
+	}
+
+	public const string firstScene = "splash";
+
+	// The scene table: each scene the code loads by name, built as Unity would load it.
+	public static void AddScenes () {
+		SceneManager.Add ("splash", SplashScene);
+		SceneManager.Add ("controllerSplash", ControllerSplashScene);
+		SceneManager.Add ("introScene", IntroScene);
+		SceneManager.Add ("loading", LoadingScene);
+		SceneManager.Add ("gameplay", GameplayScene);
+	}
+
+	// ---- the scenes before gameplay: splash -> controllerSplash -> introScene -> loading (+ gameplay) ----
+
+	// The camera a scene draws with; only the one tagged MainCamera is Camera.main (the gameplay code's camera).
+	static GameObject SceneCamera (bool main) {
+		GameObject go = Node ("Main Camera", null);
+		if (main) { go.tag = "MainCamera"; }
+		go.AddComponent<Camera> ();
+		return go;
+	}
+
+	// a sound the code plays: AudioSource counts it down by its length
+	static AudioClip Clip (string name, float length) {
+		AudioClip clip = new AudioClip ();
+		clip.name = name;
+		clip.length = length;
+		return clip;
+	}
+
+	// the black sprite the splashes fade in from and out to
+	static tk2dSprite Fade (Transform parent) {
+		tk2dSprite fade = Sprite ("Fade", parent);
+		fade.color = Color.black;
+		return fade;
+	}
+
+	// The first scene: the logo animation plays its sound on an event frame; the objects that set the frame rate
+	// and the loader that outlives the loads (SonyMain removes itself on Steam).
+	static void SplashScene () {
+		SceneCamera (true);
+		GameObject go = Node ("Splash", null);
+		go.AddComponent<AudioSource> ().clip = Clip ("logoSound", 1.5f);
+		Splash splash = go.AddComponent<Splash> ();
+		splash.nextScene = "controllerSplash";
+		splash.fade = Fade (go.transform);
+		splash.anim = Animated ("Logo", go.transform);
+		splash.anim.library.Add (new tk2dSpriteAnimationClip { name = "logo", frameCount = 30, eventFrames = new int[] { 15 } });
+		splash.anim.playAutomatically = true;
+		Node ("GameInit", null).AddComponent<GameInit> ();
+		Node ("SonyMain", null).AddComponent<SonyMain> ();
+		Node ("GameplaySceneLoader", null).AddComponent<GameplaySceneLoader> ();
+	}
+
+	static void ControllerSplashScene () {
+		SceneCamera (true);
+		GameObject go = Node ("Controller Splash", null);
+		ControllerSplash splash = go.AddComponent<ControllerSplash> ();
+		splash.nextScene = "introScene";
+		splash.fade = Fade (go.transform);
+	}
+
+	// The cut-scene: the controller with its sounds, a camera with the glitch effects and its (still) animator, the
+	// crying Hopikos (introSpine, with tears), the gameplay stage it cuts to (platforms, spikeys that spawn later,
+	// Nanobyte and Hopiko), the black/flash sprite, the texts and the fade the skip ends in.
+	static void IntroScene () {
+		GameObject cam = SceneCamera (true);
+		cam.transform.position = new Vector3 (0f, 0f, -9.46f);
+		cam.AddComponent<VideoGlitches.VideoGlitchOldTV> ();
+		cam.AddComponent<VideoGlitches.VideoGlitchRGBDisplay> ();
+		cam.AddComponent<Animator> ();
+
+		GameObject go = Node ("Intro Scene Controller", null);
+		go.AddComponent<AudioSource> ();
+		IntroSceneControllerScript intro = go.AddComponent<IntroSceneControllerScript> ();
+		intro.cam = cam;
+		intro.electricSounds = new AudioClip[] { Clip ("electric01", 0.5f), Clip ("electric02", 0.5f) };
+		intro.yelp = Clip ("yelp", 1f);
+		intro.yelp2 = Clip ("yelp2", 1f);
+		intro.introPlayerWarp = Clip ("introPlayerWarp", 1f);
+		intro.squatSound = Clip ("squat", 0.5f);
+
+		intro.gradient = Node ("Gradient", null).AddComponent<MeshFilter> ();
+		intro.gradient2 = Node ("Gradient2", null).AddComponent<MeshFilter> ();
+		intro.blackout = Sprite ("Blackout", null).gameObject;
+		intro.blackout.GetComponent<tk2dSprite> ().color = Color.black;
+
+		intro.introSpine = Node ("Intro Spine", null);
+		intro.introSpine.AddComponent<Spine.Unity.SkeletonAnimation> ();
+		intro.tears = new GameObject[] { Sprite ("Tear1", intro.introSpine.transform).gameObject, Sprite ("Tear2", intro.introSpine.transform).gameObject };
+
+		GameObject stage = Node ("Gameplay Scene", null);
+		intro.gameplayScene = stage;
+		Node ("platform01", stage.transform).AddComponent<Spine.Unity.SkeletonAnimation> ();
+		Transform platforms = Node ("Platforms", stage.transform).transform;
+		Transform spikeys = Node ("Spikeys", stage.transform).transform;
+		for (int i = 2; i <= 4; i++) { Node ("platform0" + i, platforms).AddComponent<Spine.Unity.SkeletonAnimation> (); }
+		for (int i = 1; i <= 3; i++) {
+			GameObject spikey = Node ("spikey0" + i, spikeys);
+			spikey.AddComponent<Spine.Unity.SkeletonAnimation> ();
+			spikey.SetActive (false);
+		}
+		intro.nanobyte = Node ("Nanobyte", stage.transform);
+		intro.nanobyte.AddComponent<Spine.Unity.SkeletonAnimation> ();
+		intro.hopiko = Node ("Hopiko", stage.transform);
+		intro.hopiko.AddComponent<Spine.Unity.SkeletonAnimation> ();
+
+		intro.textParent = Node ("Text", null);
+		for (int i = 1; i <= 5; i++) { Node ("Intro" + i, intro.textParent.transform).AddComponent<TextMesh> (); }
+		intro.skipText = Node ("Skip Text", null);
+		intro.skipText.AddComponent<TextMesh> ().text = "PRESS AGAIN TO SKIP";
+		intro.skipText.SetActive (false);
+		intro.uiFade = Node ("UI Fade", Node ("Canvas", null).transform).AddComponent<UnityEngine.UI.Image> ();
+		intro.uiFade.color = new Color (0f, 0f, 0f, 0f);
+	}
+
+	// GameplaySceneLoader shows it while gameplay loads; nothing looks into it. Its camera is not the main one, as
+	// the scene stays loaded under gameplay.
+	static void LoadingScene () {
+		SceneCamera (false).name = "Loading Camera";
+	}
+
+	// ---- the gameplay scene: every singleton and screen the gameplay code reaches ----
+
+	// A UI node at a path under parent (the nodes on the way are made too), with the component the code reads.
+	static T Ui<T> (Transform parent, string path) where T : Component, new () {
+		foreach (string part in path.Split ('/')) {
+			Transform next = null;
+			foreach (Transform child in parent) { if (child.name == part) { next = child; } }
+			parent = next ?? Node (part, parent).transform;
+		}
+		return parent.GetComponent<T> () ?? parent.gameObject.AddComponent<T> ();
+	}
+
+	// A text the code sets through Language: it needs an id the language file holds until the code sets its own.
+	static UIText Words (Transform parent, string path, string id) {
+		Ui<UnityEngine.UI.Text> (parent, path);
+		UIText text = Ui<UIText> (parent, path);
+		text.id = id;
+		return text;
+	}
+
+	// A menu item as the scenes laid them out: an image and a button; what entering it does is wired by the caller.
+	static SelectableMenuItem Item (string name, Transform parent, Vector3 position) {
+		GameObject go = Node (name, parent);
+		go.AddComponent<UnityEngine.UI.Image> ();
+		go.AddComponent<UnityEngine.UI.Button> ();
+		go.AddComponent<RectTransform> ();
+		go.transform.localPosition = position;
+		Ui<UnityEngine.UI.Text> (go.transform, "LABEL").text = name;
+		SelectableMenuItem item = go.AddComponent<SelectableMenuItem> ();
+		item.childImages = new UnityEngine.UI.Image[0];
+		item.onEntered = new UnityEngine.Events.UnityEvent ();
+		item.onSelected = new UnityEngine.Events.UnityEvent ();
+		return item;
+	}
+
+	// Level's prefab list: built once ColorSchemes has woken, since PlayerScript's field initialisers read it.
+	class LevelPrefabList : MonoBehaviour {
+		void Awake () { GetComponent<Level> ().levelDataPrefabs = LevelPrefabs (); }
+	}
+
+	// Clip names the code plays (AudioManager appends 1..n to a name for its numbered variants).
+	static readonly string[] clipNames = {
+		"jump0101", "jump0102", "jump0103", "jump0201", "jump0202", "jump0203", "jump0301", "jump0302", "jump0303",
+		"badJump01", "badJump02", "badJump03", "invalidJump01", "invalidJump02", "invalidJump03", "invalidJump04",
+		"preJump01", "preJump02", "preJump03", "land01", "land02", "land03", "land04", "squat01", "squat02", "playerBlast01", "playerBlast02",
+		"death01", "death02", "bossHit01", "bossHit02", "bossHit03", "bossHit04", "bossHurt01", "bossHurt02", "bossHurt03",
+		"nanobytePunch01", "nanobytePunch02", "nanobytePunch03", "reverseBoom", "killBoss", "bossTeleport", "playerTeleport", "windUp",
+		"explode01", "explode02", "explode03", "explode04", "glass01", "glass02", "glass03", "glass04",
+		"glassSmash01", "glassSmash02", "glassSmash03", "glassSmash04", "glassSmash05", "glassSmash06",
+		"spinner01", "spinner02", "spinner03", "rocket01", "rocket02", "barrel01", "barrel02", "barrel03",
+		"blastBarrel01", "blastBarrel02", "blastBarrel03", "blastGate01", "blastGate02", "blastGate03", "onOff",
+		"console01", "console02", "console03", "countDown01", "countDown02", "activateFollower01", "activateFollower02",
+		"follower01", "follower02", "turret0", "lockOn01", "lockOn02", "lockOn03", "transition01", "transition02", "transition03",
+		"runParred01", "runParred02", "runParred03", "gameBoySwitchOn", "complete0", "unlock01" };
+
+	static AudioManager.Track Track (string name, Vector2 unlockedAt) {
+		AudioManager.Track track = new AudioManager.Track ();
+		track.trackClip_Main = Clip (name, 120f);
+		track.trackClip_Menu = Clip (name + " (Menu)", 120f);
+		track.trackClip_World = Clip (name + " (World)", 120f);
+		track.trackUnlockedAt = unlockedAt;
+		return track;
+	}
+
+	static void GameplayScene () {
+		GameObject cam = SceneCamera (true);
+		cam.transform.position = new Vector3 (0f, 0f, -10f);
+		cam.AddComponent<CameraScript> ();
+
+		Node ("ColorSchemes", null).AddComponent<ColorSchemes> ();
+		Node ("Language", null).AddComponent<Language> ();
+		Node ("Statistics", null).AddComponent<Statistics> ();
+		Node ("InputController", null).AddComponent<InputController> ();
+		Node ("Leaderboards", null).AddComponent<Leaderboards> ();
+		Node ("SteamManager", null).AddComponent<SteamManager> ();
+		Node ("HopikoAchievements", null).AddComponent<HopikoAchievements> ();
+		Node ("RumbleController", null).AddComponent<RumbleController> ();
+		GameObject level = Node ("Level", null);
+		level.AddComponent<Level> ();
+		level.AddComponent<LevelPrefabList> ();
+		level.AddComponent<ReplayRecorder> ();
+		level.AddComponent<ReplayPlayer> ();
+		Node ("ParallaxManager", null).AddComponent<ParallaxManager> ();
+
+		ParticleManager particles = Node ("ParticleManager", null).AddComponent<ParticleManager> ();
+		particles.jumpingParticles = Burst ("Jumping Particles", particles.transform);
+		particles.landingParticles = Burst ("Landing Particles", particles.transform);
+		particles.blasterParticles = Burst ("Blaster Particles", particles.transform);
+		particles.spawnParticles = Burst ("Spawn Particles", particles.transform);
+
+		Node ("BkgBlurAndGradient", null).AddComponent<BkgBlurAndGradient> ();
+		BigShapeColorController bigShapes = Node ("BigShapeColorController", null).AddComponent<BigShapeColorController> ();
+		bigShapes.bkgMat = Node ("Background", bigShapes.transform).AddComponent<MeshRenderer> ().material;
+		for (int i = 0; i < 5; i++) {
+			bigShapes.normalMats[i] = new Material (bigShapes.bkgMat);
+			bigShapes.transitionMats[i] = new Material (bigShapes.bkgMat);
+		}
+		Node ("BackgroundParticleManager", null).AddComponent<BackgroundParticleManager> ().prefab = BackgroundParticle ();
+		Node ("DataLineManager", null).AddComponent<DataLineManager> ().prefab = DataLine ();
+		Node ("GridParticles", null).AddComponent<GridParticles> ().pixel = GridPixel ();
+		Node ("FloatingTextPool", null).AddComponent<FloatingTextPool> ().floatingTextPrefab = FloatingText ();
+		Sprite ("ScreenFlash", null).gameObject.AddComponent<ScreenFlash> ();
+
+		AudioManager audio = Node ("AudioManager", null).AddComponent<AudioManager> ();
+		audio.defaultAudioSourcePrefab = AudioSource ();
+		audio.musicAudioSourcePrefab = AudioSource ();
+		audio.audioClipsList = new List<AudioClip> ();
+		foreach (string name in clipNames) { audio.audioClipsList.Add (Clip (name, 1f)); }
+		audio.trackList.Add (Track ("Hopiko Theme", Vector2.zero));
+		audio.trackList.Add (Track ("Stage One", new Vector2 (1, 0)));
+		audio.trackList.Add (Track ("Stage Two", new Vector2 (2, 0)));
+		audio.creditsTrack = Clip ("Credits", 120f);
+
+		GameObject canvas = Node ("Canvas", null);
+		GameplayUI gameplayUI = Node ("GameplayUI", canvas.transform).AddComponent<GameplayUI> ();
+		gameplayUI.transitionText = Ui<UnityEngine.UI.Text> (gameplayUI.transform, "TRANSITION TEXT");
+		gameplayUI.transitionText.gameObject.AddComponent<Animator> ();
+
+		RunCompleteScreen summary = Node ("RunCompleteScreen", canvas.transform).AddComponent<RunCompleteScreen> ();
+		Words (summary.transform, "Screen/DISPLAY TEXT", "RunCompleteMainCheer1");
+		for (int i = 1; i <= 3; i++) { Words (summary.transform, "Screen/CHEER TEXT " + i, "Cheer1"); }
+		Words (summary.transform, "Screen/CONSOLE CLEAR TEXT", "ConsoleClear");
+		summary.continueText = Ui<UnityEngine.UI.Text> (summary.transform, "Screen/CONTINUE TEXT").gameObject;
+		summary.transform.Find ("Screen").gameObject.SetActive (false);
+
+		DeathScreen death = Node ("DeathScreen", canvas.transform).AddComponent<DeathScreen> ();
+		Words (death.transform, "RESTART TEXT", "Restart");
+
+		Pause pause = Node ("Pause", canvas.transform).AddComponent<Pause> ();
+		Transform pauseMenu = Node ("Menu", pause.transform).transform;
+		pause.resumeMenuItem = Item ("RESUME", pauseMenu, new Vector3 (0f, 100f, 0f));
+		pause.quitGameMenuItem = Item ("QUIT", pauseMenu, new Vector3 (0f, -100f, 0f));
+		pauseMenu.gameObject.SetActive (false);
+
+		Menu (canvas.transform);
+	}
+
+	static ParticleBurst Burst (string name, Transform parent) {
+		return Particles (name, parent).gameObject.AddComponent<ParticleBurst> ();
+	}
+
+	// HopikoMenu and its screens, each a child named after its MenuScreens value.
+	static void Menu (Transform canvas) {
+		GameObject go = Node ("HopikoMenu", canvas);
+		Node ("Gameplay", go.transform);
+		Node ("Transition", go.transform).AddComponent<Animator> ();
+		Node ("Full Screen Tint", go.transform);
+		Node ("Replay UI", go.transform);
+
+		Transform stages = Node ("StageSelect", go.transform).transform;
+		Transform demo = Node ("DemoSelect", go.transform).transform;
+		Ui<UnityEngine.UI.Text> (demo, "DEMO PERCENTAGE TEXT");
+
+		Transform settingsScreen = Node ("Settings", go.transform).transform;
+		settingsScreen.gameObject.AddComponent<SettingsScreen> ();
+		Words (settingsScreen, "Centre/SETTINGS/ACTIVE STICK BUTTON/TEXT", "RightStick");
+		Node ("Statistics", go.transform).AddComponent<StatisticsScreen> ();
+
+		Transform runs = Node ("RunSelect", go.transform).transform;
+		RunSelectScreen runSelect = runs.gameObject.AddComponent<RunSelectScreen> ();
+		runSelect.stageText = Words (runs, "STAGE TEXT", "Stage");
+		runSelect.runText = Words (runs, "RUN TEXT", "Run");
+		Words (runs, "Bottom-Left/RUNSELECT/BUTTONS/TOGGLE AUDIO SETTING BUTTON/TOGGLE TEXT", "Shuffle");
+		foreach (System.Reflection.FieldInfo field in typeof (RunSelectScreen).GetFields ()) {
+			if (field.FieldType == typeof (UnityEngine.UI.Image) || field.FieldType == typeof (UnityEngine.UI.Text) || field.FieldType == typeof (RectTransform)) {
+				field.SetValue (runSelect, Node (field.Name, runs).AddComponent (field.FieldType));
+			}
+		}
+		runSelect.gameboyIcon.transform.SetParent (runSelect.gameboyDetails.transform, false);
+		for (int i = 0; i < DeveloperSettings.numberOfRunsPerStage; i++) {
+			RunSelectScreen.RunItem run = new RunSelectScreen.RunItem ();
+			run.item = Item ("RUN " + (i + 1), runs, new Vector3 ((i % 5) * 100f, -(i / 5) * 100f, 0f));
+			run.item.transform.Find ("LABEL").gameObject.SetActive (false);
+			run.completeImage = Ui<UnityEngine.UI.Image> (run.item.transform, "COMPLETE");
+			run.parredImage = Ui<UnityEngine.UI.Image> (run.item.transform, "PARRED");
+			run.gameboyImage = Ui<UnityEngine.UI.Image> (run.item.transform, "GAMEBOY");
+			run.lockImage = Ui<UnityEngine.UI.Image> (run.item.transform, "LOCK/IMAGE");
+			run.lockImage.transform.parent.gameObject.AddComponent<Animator> ();
+			run.number = Ui<UnityEngine.UI.Text> (run.item.transform, "NUMBER");
+			run.number.text = (i + 1).ToString ();
+			runSelect.runItems.Add (run);
+		}
+
+		HopikoMenu menu = go.AddComponent<HopikoMenu> ();
+		menu.runSelect = runSelect;
+		menu.stageItems = new SelectableMenuItem[DeveloperSettings.numberOfStages + 1];
+		for (int i = 0; i < menu.stageItems.Length; i++) { menu.stageItems[i] = Item ("STAGE " + i, stages, new Vector3 (i * 100f, 0f, 0f)); }
+		menu.demoItems = new SelectableMenuItem[DeveloperSettings.demoRuns.Length];
+		for (int i = 0; i < menu.demoItems.Length; i++) {
+			Vector2 run = DeveloperSettings.demoRuns[i];
+			menu.demoItems[i] = Item (run.x == 0 ? "TUTORIAL" : "STAGE " + run.x + " RUN " + run.y, demo, new Vector3 (0f, -i * 100f, 0f));
+		}
 	}
 }

@@ -12,6 +12,8 @@ namespace UnityEngine
 	[AttributeUsage (AttributeTargets.Field)] public class SerializeField : Attribute { }
 	[AttributeUsage (AttributeTargets.Field)] public class HideInInspector : Attribute { }
 	[AttributeUsage (AttributeTargets.Field)] public class HeaderAttribute : Attribute { public HeaderAttribute (string header) { } }
+	[AttributeUsage (AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
+	public class RequireComponent : Attribute { public readonly Type type; public RequireComponent (Type type) { this.type = type; } }
 	[AttributeUsage (AttributeTargets.Field)] public class TooltipAttribute : Attribute { public TooltipAttribute (string tooltip) { } }
 
 	public class Object
@@ -106,7 +108,10 @@ namespace UnityEngine
 			return (T)AddComponent (typeof (T));
 		}
 
-		internal Component AddComponent (Type type) {
+		public Component AddComponent (Type type) {
+			foreach (RequireComponent required in type.GetCustomAttributes (typeof (RequireComponent), true)) {
+				if (!components.Any (other => required.type.IsInstanceOfType (other))) { AddComponent (required.type); }
+			}
 			Component c = (Component)Activator.CreateInstance (type, true);
 			Attach (c);
 			Engine.ComponentAdded (c);
@@ -323,6 +328,11 @@ namespace UnityEngine
 		}
 
 		public Transform FindChild (string path) { return Find (path); }
+
+		public bool IsChildOf (Transform ancestor) {
+			for (Transform t = this; t != null; t = t.parent0) { if (t == ancestor) { return true; } }
+			return false;
+		}
 
 		public IEnumerator GetEnumerator () { return children.ToList ().GetEnumerator (); }
 	}

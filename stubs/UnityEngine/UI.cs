@@ -44,6 +44,7 @@ namespace UnityEngine.Events
 
 namespace UnityEngine.UI
 {
+	[RequireComponent (typeof (RectTransform))]
 	public abstract class Graphic : MonoBehaviour
 	{
 		public Color color = Color.white;
@@ -72,6 +73,7 @@ namespace UnityEngine.UI
 
 	/// <summary>Navigation: the explicit neighbour if the composition sets one, else Unity's automatic rule (the
 	/// active selectable that lies most nearly in that direction, weighted by closeness).</summary>
+	[RequireComponent (typeof (RectTransform))]
 	public class Selectable : MonoBehaviour
 	{
 		public Selectable selectOnUp, selectOnDown;
