@@ -5,8 +5,8 @@ public class ColorSchemeTests : World
 {
 	[Fact]
 	public void RunSchemeGivesItsColoursAndMagentaForAnUnknownKey () {
-		ColorSchemes schemes = new GameObject ("colors").AddComponent<ColorSchemes> ();
-		Engine.Frame ();
+		LoadGameplay ();
+		ColorSchemes schemes = ColorSchemes.colorSchemes;
 
 		schemes.SetColorScheme ("stage02", "stage01");
 

@@ -5,20 +5,22 @@ public class LanguageTests : World
 {
 	[Fact]
 	public void TextsFollowTheSystemLanguageANewLanguageAndThePlatform () {
+		SystemLanguage system = Application.systemLanguage;
 		Application.systemLanguage = SystemLanguage.German;
-		GameObject go = new GameObject ("language");
-		go.AddComponent<Language> ();
-		go.AddComponent<InputController> ();
-		Engine.Frame ();
+		try {
+			LoadGameplay ();
 
-		Assert.Equal ("LAUF", Language.Get ("Run"));
-		Assert.Equal (0.75f, Language.language.FontMultiplier);
+			Assert.Equal ("LAUF", Language.Get ("Run"));
+			Assert.Equal (0.75f, Language.language.FontMultiplier);
 
-		Language.SetNewLanguage (Language.Languages.fr);
-		Assert.Equal ("PARCOURS", Language.Get ("Run"));
+			Language.SetNewLanguage (Language.Languages.fr);
+			Assert.Equal ("PARCOURS", Language.Get ("Run"));
 
-		Assert.Equal ("CLIQUEZ POUR RECOMMENCER", Language.Get ("Restart"));
-		InputController.ActiveInputType = InputController.InputTypes.Gamepad;
-		Assert.Equal ("A POUR RECOMMENCER", Language.Get ("Restart"));
+			InputController.ActiveInputType = InputController.InputTypes.Mouse;
+			Assert.Equal ("CLIQUEZ POUR RECOMMENCER", Language.Get ("Restart"));
+			InputController.ActiveInputType = InputController.InputTypes.Gamepad;
+			Assert.Equal ("A POUR RECOMMENCER", Language.Get ("Restart"));
+		}
+		finally { Application.systemLanguage = system; }
 	}
 }

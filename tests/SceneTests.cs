@@ -6,16 +6,15 @@ public class SceneTests : World
 {
 	[Fact]
 	public void LoadGameplayLeavesLoadingAndGameplayLoadedWithGameplayActive () {
-		SceneManager.Add ("loading", () => { });
-		SceneManager.Add ("gameplay", () => { });
-		GameplaySceneLoader loader = new GameObject ("loader").AddComponent<GameplaySceneLoader> ();
+		SceneManager.LoadScene (Composition.firstScene);
+		Engine.Frame ();
 
-		loader.LoadGameplay ();
+		GameplaySceneLoader.instance.LoadGameplay ();
 		Engine.Seconds (1f);
 
 		Assert.Equal (2, SceneManager.sceneCount);
 		Assert.Equal ("loading", SceneManager.GetSceneAt (0).name);
 		Assert.Equal ("gameplay", SceneManager.GetActiveScene ().name);
-		Assert.True (GameplaySceneLoader.instance);
+		Assert.True (Level.level);
 	}
 }
