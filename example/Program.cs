@@ -52,7 +52,7 @@ static class Program
 		if (Level.level && Level.level.CurrentPlayer) {
 			Console.WriteLine ("  player at " + Level.level.CurrentPlayer.transform.position);
 		}
-		GameObject level = Level.level ? Level.level.CurrentLevelObject : null;
+		GameObject level = Level.level && Level.level.CurrentPlayer ? Level.level.CurrentLevelObject : null;
 		foreach (PlatformProperties platform in UnityEngine.Object.FindObjectsOfType<PlatformProperties> ().Where (p => level && p.transform.IsChildOf (level.transform))) {
 			Console.WriteLine ("  platform " + platform.name + " at " + platform.transform.position);
 		}

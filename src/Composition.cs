@@ -310,8 +310,8 @@ public static class Composition {
 		props.hasClamps = true;
 		props.waypointsPlayOnLand = true;
 		Layers (Node ("Main Layers", props.transform).transform, 4);
-		Animated ("Clamp Left", props.transform);
-		Animated ("Clamp Right", props.transform);
+		Animated ("Clamp Left", props.transform).library.Add (new tk2dSpriteAnimationClip { name = "clampClose", frameCount = 6 });
+		Animated ("Clamp Right", props.transform).library.Add (new tk2dSpriteAnimationClip { name = "clampClose", frameCount = 6 });
 		props.gameObject.AddComponent<PlatformClamps> ();
 		return props.gameObject;
 	}
@@ -742,6 +742,12 @@ public static class Composition {
 		void Awake () { GetComponent<Level> ().levelDataPrefabs = LevelPrefabs (); }
 	}
 
+	// A screen the scene kept active for its scripts' Start (RunCompleteScreen finds its Animators in it, which
+	// GetComponentInChildren does only in active objects), hidden from the first frame on until the code shows it.
+	class HiddenAfterStart : MonoBehaviour {
+		void Update () { Destroy (this); gameObject.SetActive (false); }
+	}
+
 	// Clip names the code plays (AudioManager appends 1..n to a name for its numbered variants).
 	static readonly string[] clipNames = {
 		"jump0101", "jump0102", "jump0103", "jump0201", "jump0202", "jump0203", "jump0301", "jump0302", "jump0303",
@@ -819,13 +825,28 @@ public static class Composition {
 		GameplayUI gameplayUI = Node ("GameplayUI", canvas.transform).AddComponent<GameplayUI> ();
 		gameplayUI.transitionText = Ui<UnityEngine.UI.Text> (gameplayUI.transform, "TRANSITION TEXT");
 		gameplayUI.transitionText.gameObject.AddComponent<Animator> ();
+		gameplayUI.progressIconCompleteImage = new Sprite { name = "progressIconComplete" };
+		gameplayUI.progressIconParredImage = new Sprite { name = "progressIconParred" };
+		gameplayUI.progressIconDeathImage = new Sprite { name = "progressIconDeath" };
 
 		RunCompleteScreen summary = Node ("RunCompleteScreen", canvas.transform).AddComponent<RunCompleteScreen> ();
 		Words (summary.transform, "Screen/DISPLAY TEXT", "RunCompleteMainCheer1");
-		for (int i = 1; i <= 3; i++) { Words (summary.transform, "Screen/CHEER TEXT " + i, "Cheer1"); }
+		Ui<Animator> (summary.transform, "Screen");
+		for (int i = 1; i <= 3; i++) {
+			Words (summary.transform, "Screen/CHEER TEXT " + i, "Cheer1").gameObject.AddComponent<Animator> ();
+			Ui<Animator> (summary.transform, "Screen/JUMPING HOPIKO " + i + "/Hopiko");
+		}
 		Words (summary.transform, "Screen/CONSOLE CLEAR TEXT", "ConsoleClear");
 		summary.continueText = Ui<UnityEngine.UI.Text> (summary.transform, "Screen/CONTINUE TEXT").gameObject;
-		summary.transform.Find ("Screen").gameObject.SetActive (false);
+		Ui<UnityEngine.UI.Text> (summary.continueText.transform, "PLAY BUTTON/LABEL").text = "PLAY";
+		Ui<UnityEngine.UI.Text> (summary.continueText.transform, "BACK BUTTON/LABEL").text = "BACK";
+		Ui<UnityEngine.UI.Text> (summary.continueText.transform, "CENTRAL BACK BUTTON/LABEL").text = "BACK";
+		summary.parredMarkerSprite = new Sprite { name = "summaryMarkerParred" };
+		summary.completeMarkerSprite = new Sprite { name = "summaryMarkerComplete" };
+		summary.parredFinalRankSprite = new Sprite { name = "finalRankParred" };
+		summary.completeFinalRankSprite = new Sprite { name = "finalRankComplete" };
+		summary.pcGameboySprite = new Sprite { name = "iconGameboyLarge" };
+		summary.transform.Find ("Screen").gameObject.AddComponent<HiddenAfterStart> ();
 
 		DeathScreen death = Node ("DeathScreen", canvas.transform).AddComponent<DeathScreen> ();
 		Words (death.transform, "RESTART TEXT", "Restart");

@@ -73,6 +73,7 @@ public class SpikeyTurret : MonoBehaviour
 		fireDelay *= 0.75f;
 		StartTimer ();
 		fireDelay = _fireDelay;
+		frameCount = (fireDelay * 0.25f) / 16.66f;
 	}
 
 	void Fire()

@@ -128,6 +128,7 @@ public class ES2Writer : IDisposable
 	readonly string path;
 	readonly ES2Settings settings;
 	readonly List<KeyValuePair<string, string[]>> entries = new List<KeyValuePair<string, string[]>> ();
+	readonly Dictionary<string, int> index = new Dictionary<string, int> ();
 
 	/// <summary>The bytes written so far.</summary>
 	public ES2Stream stream { get; private set; }
@@ -135,22 +136,23 @@ public class ES2Writer : IDisposable
 	ES2Writer (string path, ES2Settings settings) {
 		this.path = path;
 		this.settings = settings;
-		stream = new ES2Stream ();
+		stream = new ES2Stream (() => Encoding.UTF8.GetBytes (ES2.Format (entries)));
 	}
 
 	public static ES2Writer Create (string path, ES2Settings settings) { return new ES2Writer (path, settings); }
 	public static ES2Writer Create (ES2Settings settings) { return new ES2Writer (ES2.DefaultPath, settings); }
 
 	public void Write<T> (T value, string tag) {
-		entries.RemoveAll (e => e.Key == tag);
-		entries.Add (new KeyValuePair<string, string[]> (tag, new[] { ES2.TypeName (typeof (T)), ES2.ToText (value) }));
-		stream.bytes = Encoding.UTF8.GetBytes (ES2.Format (entries));
+		KeyValuePair<string, string[]> entry = new KeyValuePair<string, string[]> (tag, new[] { ES2.TypeName (typeof (T)), ES2.ToText (value) });
+		int at;
+		if (index.TryGetValue (tag, out at)) { entries[at] = entry; }
+		else { index[tag] = entries.Count; entries.Add (entry); }
 	}
 
 	/// <summary>Stores the written tags at the location, keeping the other tags already there.</summary>
 	public void Save () {
 		List<KeyValuePair<string, string[]>> all = ES2.ParseEntries (ES2.Load (path, settings) ?? "");
-		all.RemoveAll (e => entries.Any (n => n.Key == e.Key));
+		all.RemoveAll (e => index.ContainsKey (e.Key));
 		all.AddRange (entries);
 		string text = ES2.Format (all);
 		if (settings.saveLocation == ES2Settings.SaveLocation.PlayerPrefs) { PlayerPrefs.SetString (path, text); }
@@ -164,8 +166,10 @@ namespace ES2Internal
 {
 	public class ES2Stream
 	{
-		internal byte[] bytes = new byte[0];
+		readonly System.Func<byte[]> bytes;
 
-		public byte[] ReadAllBytes () { return (byte[])bytes.Clone (); }
+		internal ES2Stream (System.Func<byte[]> bytes) { this.bytes = bytes; }
+
+		public byte[] ReadAllBytes () { return bytes (); }
 	}
 }

@@ -144,7 +144,7 @@ namespace UnityEngine
 
 		static void Call (string message) {
 			foreach (Behaviour b in behaviours.ToArray ()) {
-				if (b.started && b.isActiveAndEnabled) { Messages.Call (b, message, null, false); }
+				if (b.started && Messages.Find (b.GetType (), message) != null && b.isActiveAndEnabled) { Messages.Call (b, message, null, false); }
 			}
 		}
 
@@ -371,17 +371,18 @@ namespace UnityEngine
 	/// <summary>Calls a MonoBehaviour's message methods by name, as Unity does.</summary>
 	internal static class Messages
 	{
-		static Dictionary<KeyValuePair<Type, string>, MethodInfo> cache = new Dictionary<KeyValuePair<Type, string>, MethodInfo> ();
+		static Dictionary<Type, Dictionary<string, MethodInfo>> cache = new Dictionary<Type, Dictionary<string, MethodInfo>> ();
 
 		internal static MethodInfo Find (Type type, string name) {
-			KeyValuePair<Type, string> key = new KeyValuePair<Type, string> (type, name);
+			Dictionary<string, MethodInfo> methods;
+			if (!cache.TryGetValue (type, out methods)) { cache[type] = methods = new Dictionary<string, MethodInfo> (); }
 			MethodInfo method;
-			if (!cache.TryGetValue (key, out method)) {
+			if (!methods.TryGetValue (name, out method)) {
 				for (Type t = type; t != null && method == null && t != typeof (MonoBehaviour); t = t.BaseType) {
 					method = t.GetMethods (BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
 						.Where (m => m.Name == name && m.GetParameters ().Length <= 1).OrderBy (m => m.GetParameters ().Length).FirstOrDefault ();
 				}
-				cache[key] = method;
+				methods[name] = method;
 			}
 			return method;
 		}

@@ -133,10 +133,14 @@ namespace UnityEngine
 		/// <summary>The first enabled camera tagged "MainCamera", else the first enabled camera.</summary>
 		public static Camera main {
 			get {
-				Camera[] cameras = Engine.gameObjects.Where (go => !go.isAsset && go.activeInHierarchy)
-					.SelectMany (go => go.components.OfType<Camera> ()).Where (c => c.isActiveAndEnabled).ToArray ();
+				all.RemoveAll (c => !c);
+				Camera[] cameras = all.Where (c => !c.gameObject.isAsset && c.isActiveAndEnabled).ToArray ();
 				return cameras.FirstOrDefault (c => c.CompareTag ("MainCamera")) ?? cameras.FirstOrDefault ();
 			}
 		}
+
+		static readonly List<Camera> all = new List<Camera> ();
+
+		public Camera () { all.Add (this); }
 	}
 }

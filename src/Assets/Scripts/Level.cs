@@ -1540,7 +1540,7 @@ public class Level : MonoBehaviour
 
         for (int a = currentLevel; a < currentRunLevelObjects.Count; a++)
         {
-            currentRunLevelObjects[currentLevel - 1].levelObject.BroadcastMessage("Transitioning", 0, SendMessageOptions.DontRequireReceiver);
+            currentRunLevelObjects[a].levelObject.BroadcastMessage("Transitioning", 0, SendMessageOptions.DontRequireReceiver);
         }
 
         transitionMatLerpBetweenValues = new Vector2((float)((level.CurrentLevel - 1) * 4), (float)((level.CurrentLevel - 1) * 4 + 2));

@@ -134,6 +134,7 @@ public class Statistics : MonoBehaviour
 
                     if (size < 1)
                     {
+                        CreateBlankData();
                         return;
                     }
 

@@ -43,7 +43,7 @@ public class BlastGate : MonoBehaviour
 			other.GetComponent<PlayerScript>().SetBlastGate();
 			transform.localScale *= 1.3f;
 			GetComponent<BoxCollider2D>().enabled = false;
-			iTween.ScaleTo(gameObject,iTween.Hash("t", 0.2f,"scale",Vector3.one));
+			iTween.ScaleTo(gameObject,iTween.Hash("time", 0.2f,"scale",Vector3.one));
 
 			Color c = ColorSchemes.colorSchemes.GetColor("tracer", false);
 			myParticles.startColor = c;

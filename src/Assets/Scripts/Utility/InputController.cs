@@ -136,7 +136,7 @@ public class InputController : MonoBehaviour {
 	void OnGameLoad() {
 		activeStick = Statistics.instance.ActiveStickSetting;
 
-		string theEnumString = "XBO";
+		string theEnumString = Statistics.instance.PCGamepadUITargetPlatform;
 		uiTargetPlatformPCGamepad = (UITargetPlatform)Enum.Parse(typeof(UITargetPlatform),theEnumString);
 	}
 
