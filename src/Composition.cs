@@ -722,12 +722,17 @@ public static class Composition {
 		return text;
 	}
 
-	// A menu item as the scenes laid them out: an image and a button; what entering it does is wired by the caller.
+	// A menu item as the scenes laid them out: an image and a button, with a collider that takes the mouse (90 x 90
+	// canvas pixels, on the UI layer); what entering it does is wired by the caller.
 	static SelectableMenuItem Item (string name, Transform parent, Vector3 position) {
 		GameObject go = Node (name, parent);
+		go.layer = 5;
 		go.AddComponent<UnityEngine.UI.Image> ();
 		go.AddComponent<UnityEngine.UI.Button> ();
-		go.AddComponent<RectTransform> ();
+		go.AddComponent<RectTransform> ().sizeDelta = new Vector2 (90f, 90f);
+		BoxCollider2D box = go.AddComponent<BoxCollider2D> ();
+		box.size = new Vector2 (90f, 90f);
+		box.isTrigger = true;
 		go.transform.localPosition = position;
 		Ui<UnityEngine.UI.Text> (go.transform, "LABEL").text = name;
 		SelectableMenuItem item = go.AddComponent<SelectableMenuItem> ();
@@ -740,6 +745,17 @@ public static class Composition {
 	// Level's prefab list: built once ColorSchemes has woken, since PlayerScript's field initialisers read it.
 	class LevelPrefabList : MonoBehaviour {
 		void Awake () { GetComponent<Level> ().levelDataPrefabs = LevelPrefabs (); }
+	}
+
+	// The UI canvas in Screen Space - Camera, as Unity keeps it: just in front of the camera, one unit a screen pixel
+	// with (0, 0) at the screen's centre, so the mouse meets the items' colliders where they are shown.
+	class CameraCanvas : MonoBehaviour {
+		void Awake () { LateUpdate (); }
+		void LateUpdate () {
+			float unit = 2f * transform.parent.GetComponent<Camera> ().orthographicSize / Screen.height;
+			transform.localPosition = new Vector3 (0f, 0f, 1f);
+			transform.localScale = new Vector3 (unit, unit, 1f);
+		}
 	}
 
 	// A screen the scene kept active for its scripts' Start (RunCompleteScreen finds its Animators in it, which
@@ -819,9 +835,11 @@ public static class Composition {
 		audio.trackList.Add (Track ("Hopiko Theme", Vector2.zero));
 		audio.trackList.Add (Track ("Stage One", new Vector2 (1, 0)));
 		audio.trackList.Add (Track ("Stage Two", new Vector2 (2, 0)));
+		audio.trackList.Add (Track ("Stage Three", new Vector2 (3, 1)));	// locked until a stage 3 run is complete
 		audio.creditsTrack = Clip ("Credits", 120f);
 
-		GameObject canvas = Node ("Canvas", null);
+		GameObject canvas = Node ("Canvas", cam.transform);
+		canvas.AddComponent<CameraCanvas> ();
 		GameplayUI gameplayUI = Node ("GameplayUI", canvas.transform).AddComponent<GameplayUI> ();
 		gameplayUI.transitionText = Ui<UnityEngine.UI.Text> (gameplayUI.transform, "TRANSITION TEXT");
 		gameplayUI.transitionText.gameObject.AddComponent<Animator> ();
@@ -854,14 +872,26 @@ public static class Composition {
 		Pause pause = Node ("Pause", canvas.transform).AddComponent<Pause> ();
 		Transform pauseMenu = Node ("Menu", pause.transform).transform;
 		pause.resumeMenuItem = Item ("RESUME", pauseMenu, new Vector3 (0f, 100f, 0f));
+		pause.resumeMenuItem.onEntered.AddListener (pause.UnpauseGame);
+		Item ("RESTART", pauseMenu, Vector3.zero).onEntered.AddListener (pause.RestartRunFromPause);
 		pause.quitGameMenuItem = Item ("QUIT", pauseMenu, new Vector3 (0f, -100f, 0f));
+		pause.quitGameMenuItem.onEntered.AddListener (pause.QuitFromPause);
+		foreach (SelectableMenuItem item in pauseMenu.GetComponentsInChildren<SelectableMenuItem> ()) { item.independantlySelectable = true; }	// Pause drives them, not HopikoMenu
 		pauseMenu.gameObject.SetActive (false);
 
 		Menu (canvas.transform);
+		gameplayUI.transform.SetParent (canvas.transform.Find ("HopikoMenu/Gameplay"), false);	// the HUD is the menu's Gameplay screen
 	}
 
 	static ParticleBurst Burst (string name, Transform parent) {
 		return Particles (name, parent).gameObject.AddComponent<ParticleBurst> ();
+	}
+
+	// A row of the settings screen: the item with its blocks; entering it toggles the setting.
+	static void Setting (Transform centre, string name, int blocks, UnityEngine.Events.UnityAction toggle) {
+		SelectableMenuItem item = Item (name, Ui<RectTransform> (centre, "SETTINGS").transform, new Vector3 (0f, 300f - centre.GetComponentsInChildren<SelectableMenuItem> ().Length * 100f, 0f));
+		item.onEntered.AddListener (toggle);
+		for (int i = 1; i <= blocks; i++) { Ui<UnityEngine.UI.Image> (item.transform, "BLOCK " + i); }
 	}
 
 	// HopikoMenu and its screens, each a child named after its MenuScreens value.
@@ -877,15 +907,49 @@ public static class Composition {
 		Ui<UnityEngine.UI.Text> (demo, "DEMO PERCENTAGE TEXT");
 
 		Transform settingsScreen = Node ("Settings", go.transform).transform;
-		settingsScreen.gameObject.AddComponent<SettingsScreen> ();
+		SettingsScreen settings = settingsScreen.gameObject.AddComponent<SettingsScreen> ();
+		Transform rows = Node ("Centre", settingsScreen).transform;
+		Ui<UnityEngine.UI.Image> (rows, "SETTINGS/TINT");
+		Setting (rows, "RESOLUTION BUTTON", 0, settings.ToggleResolution);
+		Ui<UnityEngine.UI.Text> (rows, "SETTINGS/RESOLUTION BUTTON/TEXT");
+		Setting (rows, "WINDOWED BUTTON", 1, settings.ToggleWindowed);
+		Setting (rows, "MUSIC BUTTON", 3, settings.ToggleMusicSetting);
+		Setting (rows, "SOUND EFFECTS BUTTON", 3, settings.ToggleSFXSetting);
+		Setting (rows, "GAMEPLAY UI BUTTON", 1, settings.ToggleGFXSetting);
+		Setting (rows, "SCREEN FLASHES BUTTON", 1, settings.ToggleScreenFlashSetting);
+		Setting (rows, "ACTIVE STICK BUTTON", 0, settings.ToggleActiveStickSetting);
 		Words (settingsScreen, "Centre/SETTINGS/ACTIVE STICK BUTTON/TEXT", "RightStick");
-		Node ("Statistics", go.transform).AddComponent<StatisticsScreen> ();
+		Setting (rows, "UI PLATFORM BUTTON", 0, settings.TogglePCGamepadButtons);
+		Ui<UnityEngine.UI.Image> (rows, "SETTINGS/UI PLATFORM BUTTON/BUTTON GROUP IMAGE");
+		settings.uiButtonsXBO = new Sprite { name = "uiButtonsXBO" };
+		settings.uiButtonsPS4 = new Sprite { name = "uiButtonsPS4" };
+		Ui<UnityEngine.UI.Text> (settingsScreen, "Bottom-Left/SETTINGS/VERSION");
+
+		Transform statistics = Node ("Statistics", go.transform).transform;
+		statistics.gameObject.AddComponent<StatisticsScreen> ();
+		string[] stats = { "TOTAL TIME", "DEATH COUNT", "TOTAL LEVELS PLAYED", "RUNS COMPLETED", "RUNS ACED", "PORTABLES COLLECTED",
+			"BONUS RUNS COMPLETED", "BONUS RUNS ACED", "SPEEDRUNS COMPLETED", "HARDCORE RUNS COMPLETED", "TRACKS UNLOCKED" };
+		foreach (string stat in stats) {
+			Ui<UnityEngine.UI.Text> (statistics, "Centre/STATISTICS/" + stat + "/LABEL").text = stat;
+			Ui<UnityEngine.UI.Text> (statistics, "Centre/STATISTICS/" + stat + "/STAT TEXT");
+		}
 
 		Transform runs = Node ("RunSelect", go.transform).transform;
 		RunSelectScreen runSelect = runs.gameObject.AddComponent<RunSelectScreen> ();
 		runSelect.stageText = Words (runs, "STAGE TEXT", "Stage");
 		runSelect.runText = Words (runs, "RUN TEXT", "Run");
+		Transform buttons = Ui<RectTransform> (runs, "Bottom-Left/RUNSELECT/BUTTONS").transform;
+		SelectableMenuItem nextTrack = Item ("NEXT TRACK BUTTON", buttons, new Vector3 (-400f, -300f, 0f));
+		nextTrack.onEntered.AddListener (() => AudioManager.audioManager.PlayNextTrack (true));
+		nextTrack.onEntered.AddListener (runSelect.DisplayCurrentTrackName);
+		Ui<UnityEngine.UI.Text> (buttons, "NEXT TRACK BUTTON/NEXT TRACK TEXT");
+		SelectableMenuItem playlist = Item ("TOGGLE AUDIO SETTING BUTTON", buttons, new Vector3 (-400f, -400f, 0f));
+		playlist.onEntered.AddListener (() => AudioManager.audioManager.ToggleAudioSetting ());
+		playlist.onEntered.AddListener (runSelect.ToggledPlaylistSetting);
 		Words (runs, "Bottom-Left/RUNSELECT/BUTTONS/TOGGLE AUDIO SETTING BUTTON/TOGGLE TEXT", "Shuffle");
+		Transform marker = Ui<Animator> (runs, "HOPIKO MARKER").transform;
+		marker.gameObject.AddComponent<RectTransform> ();
+		for (int i = 1; i <= 7; i++) { Ui<UnityEngine.UI.Image> (marker, "HOPIKO LAYER " + i); }
 		foreach (System.Reflection.FieldInfo field in typeof (RunSelectScreen).GetFields ()) {
 			if (field.FieldType == typeof (UnityEngine.UI.Image) || field.FieldType == typeof (UnityEngine.UI.Text) || field.FieldType == typeof (RectTransform)) {
 				field.SetValue (runSelect, Node (field.Name, runs).AddComponent (field.FieldType));
@@ -914,6 +978,11 @@ public static class Composition {
 		for (int i = 0; i < menu.demoItems.Length; i++) {
 			Vector2 run = DeveloperSettings.demoRuns[i];
 			menu.demoItems[i] = Item (run.x == 0 ? "TUTORIAL" : "STAGE " + run.x + " RUN " + run.y, demo, new Vector3 (0f, -i * 100f, 0f));
+		}
+		// HopikoMenu opens the screen an item is named after: both home screens lead to settings and statistics
+		foreach (Transform home in new[] { stages, demo }) {
+			Item ("Settings", home, new Vector3 (300f, -400f, 0f));
+			Item ("Statistics", home, new Vector3 (400f, -400f, 0f));
 		}
 	}
 }

@@ -37,11 +37,21 @@ namespace UnityEngine
 				if (physicsStep != null) { physicsStep (Time.deltaTime); }
 				Call ("FixedUpdate");
 			}
+			SendMouseEvents.Send ();
 			RunStarts ();
 			Call ("Update");
 			RunCoroutines ();
 			Call ("LateUpdate");
 			RunDestroys ();
+			Screen.FrameEnded ();
+		}
+
+		/// <summary>The host suspends (true) or resumes (false) the app: every active MonoBehaviour gets
+		/// OnApplicationPause, as Unity sends it.</summary>
+		public static void ApplicationPause (bool paused) {
+			foreach (Behaviour b in behaviours.ToArray ()) {
+				if (b is MonoBehaviour && b.awoken && b.isActiveAndEnabled) { Messages.Call (b, "OnApplicationPause", paused, true); }
+			}
 		}
 
 		public static void Frames (int count) { for (int i = 0; i < count; i++) { Frame (); } }

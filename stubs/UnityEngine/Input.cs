@@ -69,6 +69,7 @@ namespace UnityEngine
 		public static bool GetButton (string buttonName) { return Find (buttons, buttonName, false).held; }
 		public static bool GetButtonDown (string buttonName) { return Find (buttons, buttonName, false).down; }
 		public static bool GetButtonUp (string buttonName) { return Find (buttons, buttonName, false).up; }
+		public static bool GetMouseButton (int button) { return Find (mouseButtons, button, false).held; }
 		public static bool GetMouseButtonDown (int button) { return Find (mouseButtons, button, false).down; }
 		public static bool GetMouseButtonUp (int button) { return Find (mouseButtons, button, false).up; }
 

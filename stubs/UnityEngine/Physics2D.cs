@@ -304,6 +304,19 @@ namespace UnityEngine
 			return hit;
 		}
 
+		/// <summary>The collider holding the point that lies nearest in front of minDepth (lowest z): what a ray into the
+		/// screen meets first, as Unity's mouse events find it.</summary>
+		internal static Collider2D PointHit (Vector2 point, float minDepth) {
+			Collider2D hit = null;
+			foreach (Collider2D c in colliders.ToArray ()) {
+				if (!Live (c) || !c.enabled || c.transform.position.z < minDepth) { continue; }
+				Shape s = c.Shape ();
+				if (s == null || (s.points != null ? Distance (s.points, point) > 0f : (point - s.centre).magnitude > s.radius)) { continue; }
+				if (hit == null || c.transform.position.z < hit.transform.position.z) { hit = c; }
+			}
+			return hit;
+		}
+
 		// Entry distance of the ray into the polygon within maxDistance, or -1.
 		static float RayPolygon (Vector2[] p, Vector2 origin, Vector2 d, float maxDistance) {
 			Vector2 centre = Vector2.zero;

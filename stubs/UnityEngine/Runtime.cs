@@ -104,10 +104,15 @@ namespace UnityEngine
 			new Resolution { width = 1920, height = 1080 }
 		};
 
+		static Action switchAtFrameEnd;
+
+		/// <summary>As in Unity, the switch happens when the current frame is finished.</summary>
 		public static void SetResolution (int width, int height, bool fullscreen) {
-			Screen.width = width;
-			Screen.height = height;
-			fullScreen = fullscreen;
+			switchAtFrameEnd = () => { Screen.width = width; Screen.height = height; fullScreen = fullscreen; };
+		}
+
+		internal static void FrameEnded () {
+			if (switchAtFrameEnd != null) { switchAtFrameEnd (); switchAtFrameEnd = null; }
 		}
 	}
 

@@ -259,6 +259,7 @@ public class AudioManager : MonoBehaviour
                 }
 
                 currentTrackIndex = shuffleTrackList[currentShuffleTrack];
+                if (!trackList[currentTrackIndex].trackUnlocked) { PlayNextTrack(useDisplaySettings); return; }
             }
             else // both menu and gameplay run through tracks in consecutive order
             {

@@ -33,8 +33,6 @@ public class SettingsScreen : MonoBehaviour
 
     void Start()
     {
-        Setup();
-
         if (DeveloperSettings.targetPlatform == DeveloperSettings.TargetPlatform.Steam || DeveloperSettings.targetPlatform == DeveloperSettings.TargetPlatform.DEBUG)
         {
             for (int i = 0; i < windowedBlocks.Length; i++)
@@ -43,6 +41,7 @@ public class SettingsScreen : MonoBehaviour
             resolutionText = transform.FindChild("Centre/SETTINGS/RESOLUTION BUTTON/TEXT").GetComponent<Text>();
             uiButtonsImage = transform.FindChild("Centre/SETTINGS/UI PLATFORM BUTTON/BUTTON GROUP IMAGE").GetComponent<Image>();
         }
+        Setup();
         for (int i = 0; i < musicBlocks.Length; i++)
             musicBlocks[i] = transform.FindChild("Centre/SETTINGS/MUSIC BUTTON/BLOCK " + (i + 1)).GetComponent<Image>();
         for (int i = 0; i < sfxBlocks.Length; i++)
