@@ -564,6 +564,18 @@ public static class Composition {
 		return go;
 	}
 
+	// ReplayPlayer.ghostPrefab: an earlier attempt shown in a replay, the player's body in the ghost colour
+	public static GameObject PlayerGhost () {
+		return Engine.Asset (() => {
+			GameObject go = Node ("player ghost", null);
+			Transform body = Node ("Body", go.transform).transform;
+			for (int i = 1; i <= 7; i++) { Animated ("Layer0" + i, body); }
+			Sprite ("playerGlow", go.transform);
+			go.AddComponent<PlayerBody> ().isGhost = true;
+			return go;
+		});
+	}
+
 	// PlayerTrail.tail: one jump's trail, normal or special
 	static GameObject PlayerTrailTail () {
 		GameObject go = Node ("Player Trail", null);
@@ -744,7 +756,10 @@ public static class Composition {
 
 	// Level's prefab list: built once ColorSchemes has woken, since PlayerScript's field initialisers read it.
 	class LevelPrefabList : MonoBehaviour {
-		void Awake () { GetComponent<Level> ().levelDataPrefabs = LevelPrefabs (); }
+		void Awake () {
+			GetComponent<Level> ().levelDataPrefabs = LevelPrefabs ();
+			GetComponent<ReplayPlayer> ().ghostPrefab = PlayerGhost ();
+		}
 	}
 
 	// The UI canvas in Screen Space - Camera, as Unity keeps it: just in front of the camera, one unit a screen pixel

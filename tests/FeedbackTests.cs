@@ -101,12 +101,13 @@ public class FeedbackTests : World
 	[Fact]
 	public void ALandingLightsGridPixelsWhereThePlayerLands () {
 		PlayerScript player = StartRun (1);
+		for (int i = 0; i < 600 && LitPixels (p => true) > 30; i++) { Engine.Frame (); }	// room in the pool the background's bursts share
 		JumpRight ();
 		for (int i = 0; i < 60 && !player.grabbedObject; i++) { Engine.Frame (); }
 
 		Vector2 landed = player.transform.localPosition;
 		Assert.Equal (8f, landed.x, 1f);
-		Assert.True (GridParticles.instance.positions.Count (p => p != Vector2.zero && Vector2.Distance (p, landed) < 3f) >= 2);
+		Assert.True (LitPixels (p => Vector2.Distance (p, landed) < 3f) >= 2);
 	}
 
 	[Fact]
@@ -152,6 +153,10 @@ public class FeedbackTests : World
 		}
 		Assert.True (Player.isDead);
 		return brightest;
+	}
+
+	static int LitPixels (System.Func<Vector2, bool> where) {
+		return GridParticles.instance.positions.Count (p => p != Vector2.zero && where (p));
 	}
 
 	// the middle layer of a level's start platform

@@ -15,7 +15,8 @@ public class TutorialHint : MonoBehaviour
 
 		if(!subscribed)
 		{
-			Level.level.newLevelActivatedDelegate += ShowIfActiveLevel;
+			// ahead of Level's own listeners: the parts come back before the object's scripts set them for the level
+			Level.level.newLevelActivatedDelegate = ShowIfActiveLevel + Level.level.newLevelActivatedDelegate;
 			subscribed = true;
 		}
 
