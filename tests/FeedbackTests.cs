@@ -10,17 +10,6 @@ public class FeedbackTests : World
 {
 	const string Horizontal = "Keyboard LeftStickHorizontal", Vertical = "Keyboard LeftStickVertical";
 
-	static PlayerScript Player { get { return Level.level.CurrentPlayer.GetComponent<PlayerScript> (); } }
-
-	/// <summary>Picks the demo menu's run at index as a person does and waits until the player stands on its start.</summary>
-	static PlayerScript StartRun (int index) {
-		LoadGameplay ();
-		for (int i = 0; i < index; i++) { Stick (Vertical, -1f); }
-		Tap ("Keyboard South");
-		Engine.Seconds (3.5f);
-		return Player;
-	}
-
 	/// <summary>Pushes the stick right, then lets it go: a jump to the right.</summary>
 	static void JumpRight () {
 		Input.SetAxis (Horizontal, 1f);
@@ -40,7 +29,7 @@ public class FeedbackTests : World
 
 	[Fact]
 	public void ALanguageChangeRetextsThePromptOnScreen () {
-		StartRun (1);
+		StartDemoRun (1);
 		Text restart = DieAndShowRestart ();
 		Assert.Equal ("CLICK TO RETRY", restart.text);
 
@@ -50,7 +39,7 @@ public class FeedbackTests : World
 
 	[Fact]
 	public void TheRunsSchemeColoursItsPlatformsAndALevelTakesItsColoursWhenReached () {
-		StartRun (4);
+		StartDemoRun (4);
 		Color platformLayer02 = new Color (0.95f, 0.427f, 0.804f);	// stage02's, in colorsRGB
 		tk2dSprite start = Layer (Level.level.CurrentLevelObject.name), next = Layer ("Level 3");
 		Assert.Equal (platformLayer02, start.color);
@@ -66,7 +55,7 @@ public class FeedbackTests : World
 
 	[Fact]
 	public void ShuffleNeverPlaysALockedTrackUntilItUnlocks () {
-		StartRun (1);
+		StartDemoRun (1);
 		AudioManager audio = AudioManager.audioManager;
 		Assert.Equal (AudioManager.PlaylistSettings.Shuffle, audio.currentPlaylistSetting);
 		Assert.Equal (3, audio.NumberOfUnlockedTracks ());		// "Stage Three" waits for a complete stage 3 run
@@ -78,7 +67,7 @@ public class FeedbackTests : World
 
 	[Fact]
 	public void AGamepadPressAfterTheMouseSwitchesTheInputAndThePromptsGlyphs () {
-		StartRun (1);
+		StartDemoRun (1);
 		Text restart = DieAndShowRestart ();
 		Input.mousePosition += new Vector3 (5f, 0f, 0f);
 		Engine.Frame ();
@@ -100,7 +89,7 @@ public class FeedbackTests : World
 
 	[Fact]
 	public void ALandingLightsGridPixelsWhereThePlayerLands () {
-		PlayerScript player = StartRun (1);
+		PlayerScript player = StartDemoRun (1);
 		for (int i = 0; i < 600 && LitPixels (p => true) > 30; i++) { Engine.Frame (); }	// room in the pool the background's bursts share
 		JumpRight ();
 		for (int i = 0; i < 60 && !player.grabbedObject; i++) { Engine.Frame (); }
@@ -112,7 +101,7 @@ public class FeedbackTests : World
 
 	[Fact]
 	public void ADeathFlashesTheScreenUnlessFlashesAreTurnedOff () {
-		StartRun (1);
+		StartDemoRun (1);
 		Assert.Equal (0.5f, BrightestFlashWhileDying ());
 
 		Assert.Equal (0, ScreenFlash.screenFlash.ToggleScreenFlashSetting);	// the settings screen's toggle
@@ -127,7 +116,7 @@ public class FeedbackTests : World
 			DeveloperSettings.tinyPlayer = DeveloperSettings.autoStartMuteMusic = DeveloperSettings.invertedColor = true;
 			DeveloperSettings.testingDeaths = true;
 			DeveloperSettings.deathsToTest = 2;
-			StartRun (1);
+			StartDemoRun (1);
 			Assert.Equal (Vector3.one * 0.25f, Player.transform.Find ("Body").localScale);
 			Assert.True (AudioManager.audioManager.MuteMusic);
 			Assert.Equal (new Color (1f - 0.427f, 1f - 0.887f, 1f - 0.95f), Layer (Level.level.CurrentLevelObject.name).color);	// stage01's platformLayer02

@@ -6,7 +6,7 @@ public class GameplayClassTests : World
 {
 	[Fact]
 	public void FiredAmmoMovesAndKillsThePlayerItReaches () {
-		PlayerScript player = StartRun ();
+		PlayerScript player = BuildRun (1, 4);
 		GameObject prefab = Level.level.levelDataPrefabs.Find (p => p.name == "spikeyTurret").GetComponent<SpikeyTurret> ().ammoPrefab;
 		Ammo ammo = Object.Instantiate (prefab).GetComponent<Ammo> ();
 		ammo.Init ();
@@ -25,7 +25,7 @@ public class GameplayClassTests : World
 
 	[Fact]
 	public void GridParticlesTakeOnlyFreePixelsAndGetThemBackWhenTheyDie () {
-		StartRun ();
+		BuildRun (1, 4);
 		GridParticles grid = GridParticles.instance;
 		Vector2 spot = new Vector2 (1000f, 1000f);
 		for (int i = 0; i < 40; i++) { grid.Land (new Vector2 (300f + 10f * i, 300f), 0f); }	// 3 or more pixels each
@@ -56,12 +56,5 @@ public class GameplayClassTests : World
 		Assert.True (Vector2.Distance (before, player.position) > 0.5f);
 		Assert.Equal (player.position.x, camera.x, 1);
 		Assert.Equal (player.position.y, camera.y, 1);
-	}
-
-	static PlayerScript StartRun () {
-		LoadGameplay ();
-		Level.level.InstantiateRun (1, 4);
-		Engine.Seconds (2f);
-		return Level.level.CurrentPlayer.GetComponent<PlayerScript> ();
 	}
 }

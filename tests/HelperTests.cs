@@ -45,7 +45,7 @@ public class HelperTests : World
 
 	[Fact]
 	public void PauseStopsTimersButNotRealTimeWaits () {
-		StartRun ();
+		BuildRun (1, 4);
 		Tap ("Keyboard Options");
 		Assert.Equal (0f, Time.timeScale);
 
@@ -78,12 +78,6 @@ public class HelperTests : World
 		ScreenFlash.screenFlash.Flash (0.5f, HopEase.Easing.Quadratic.Out);
 		Engine.Frame ();
 		Assert.Equal (0f, flash.color.a);
-	}
-
-	static void StartRun () {
-		LoadGameplay ();
-		Level.level.InstantiateRun (1, 4);
-		Engine.Seconds (2f);
 	}
 
 	static IEnumerator After (IEnumerator wait, Action done) {

@@ -30,8 +30,6 @@ public class PlatformTests : World
 		}
 	}
 
-	static PlayerScript Player { get { return Level.level.CurrentPlayer.GetComponent<PlayerScript> (); } }
-
 	static GameObject Piece (string name) { return Level.level.CurrentLevelObject.transform.Find (name).gameObject; }
 
 	static T Piece<T> (string name) where T : Component { return Piece (name).GetComponent<T> (); }

@@ -9,17 +9,7 @@ public class PlayTests : World
 {
 	const string Horizontal = "Keyboard LeftStickHorizontal", Vertical = "Keyboard LeftStickVertical";
 
-	static PlayerScript Player { get { return Level.level.CurrentPlayer.GetComponent<PlayerScript> (); } }
 	static string Clock { get { return GameplayUI.gameplayUI.CurrentRunTimeFormatted; } }
-
-	/// <summary>Picks the run in the demo menu as a person does and waits until the player stands on its start.</summary>
-	static PlayerScript StartRun () {
-		LoadGameplay ();
-		Stick (Vertical, -1f);
-		Tap ("Keyboard South");
-		Engine.Seconds (3.5f);
-		return Player;
-	}
 
 	/// <summary>Pushes the stick past 0.9 towards (x, y), then lets it go: the release below 0.88 jumps.</summary>
 	static void Flick (float x, float y) {
@@ -46,7 +36,7 @@ public class PlayTests : World
 
 	[Fact]
 	public void AMouseDragAtThePlatformJumpsAndLandsOnItWhileTheClockRuns () {
-		PlayerScript player = StartRun ();
+		PlayerScript player = StartDemoRun (1);
 		GameObject start = player.grabbedObject;
 		Assert.True (start && GameVars.hasStarted);
 		string clock = Clock;
@@ -65,7 +55,7 @@ public class PlayTests : World
 
 	[Fact]
 	public void QuickJumpsRaiseTheJumpMultiplierWhichSettlesBack750msAfterALanding () {
-		PlayerScript player = StartRun ();
+		PlayerScript player = StartDemoRun (1);
 		Flick (1f, 0f);
 		Assert.Equal (1f, player.GetJumpMultiplier ());
 		Engine.Seconds (0.4f);
@@ -81,7 +71,7 @@ public class PlayTests : World
 
 	[Fact]
 	public void AJumpIntoNothingDiesByDriftAfter950msStopsTheClockAndCountsTheDeath () {
-		PlayerScript player = StartRun ();
+		PlayerScript player = StartDemoRun (1);
 
 		Tap ("Keyboard South");
 		Assert.Null (player.grabbedObject);
@@ -102,7 +92,7 @@ public class PlayTests : World
 
 	[Fact]
 	public void AJumpOnTheDeathScreenRebuildsLevelOneWithANewPlayerOnItsStart () {
-		PlayerScript first = StartRun ();
+		PlayerScript first = StartDemoRun (1);
 		GameObject start = first.grabbedObject;
 		Vector3 startPosition = first.transform.position, platformPosition = start.transform.position;
 		Flick (1f, 0f);
@@ -130,7 +120,7 @@ public class PlayTests : World
 
 	[Fact]
 	public void AStickAimMoreThan120DegreesFromFacingDoesNotJump () {
-		PlayerScript player = StartRun ();
+		PlayerScript player = StartDemoRun (1);
 		GameObject start = player.grabbedObject;
 
 		Flick (1f, -1f);

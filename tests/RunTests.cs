@@ -12,15 +12,6 @@ public class RunTests : World
 	static readonly float[][] wins = {
 		new float[] { 0, 0 }, new float[] { 0, 0 }, new float[] { 0, 270, 0 }, new float[] { 0, 0, 0 }, new float[] { 0, 180, 270 } };
 
-	static PlayerScript Player { get { return Level.level.CurrentPlayer.GetComponent<PlayerScript> (); } }
-
-	static void StartRun () {
-		LoadGameplay ();
-		Stick ("Keyboard LeftStickVertical", -1f);
-		Tap ("Keyboard South");
-		Engine.Seconds (3.5f);
-	}
-
 	/// <summary>Plays the current level's jumps, a second apart, until the punch at its end point begins.</summary>
 	static void Win (int level) {
 		foreach (float angle in wins[level - 1]) {
@@ -40,7 +31,7 @@ public class RunTests : World
 
 	[Fact]
 	public void TouchingTheEndPointPunchesTheBossAndMovesToTheNextLevel () {
-		StartRun ();
+		StartDemoRun (1);
 		Level level = Level.level;
 		GameObject first = level.CurrentLevelObject, firstPlayer = level.CurrentPlayer;
 		Win (1);
@@ -59,7 +50,7 @@ public class RunTests : World
 
 	[Fact]
 	public void FinishingLevelFiveShowsTheRunTimeWhichLevelsWereParredAndTheGameboyThenBackLeadsToTheMenu () {
-		StartRun ();
+		StartDemoRun (1);
 		Engine.Seconds (3.5f);		// level 1's par is 3 s
 		PlayToTheSummary ();
 
@@ -90,7 +81,7 @@ public class RunTests : World
 
 	[Fact]
 	public void TheGameboyTakesTwoSecondsOffTheClockAndComesBackWhenTheRunRestarts () {
-		StartRun ();
+		StartDemoRun (1);
 		Win (1);
 		Engine.Seconds (5f);
 		Gameboy gameboy = Level.level.CurrentLevelObject.GetComponentInChildren<Gameboy> ();

@@ -27,13 +27,6 @@ public class ScreenTests : World
 
 	static void Click (string path) { Click (Menu.FindChild (path)); }
 
-	static void BehindTheDemoGate (Action test) {
-		bool demo = DeveloperSettings.isDemo;
-		DeveloperSettings.isDemo = false;
-		try { test (); }
-		finally { DeveloperSettings.isDemo = demo; }
-	}
-
 	static void Finish (int stage, int run, float time, int deaths) {
 		Statistics.instance.SubmitNewRunStatistics (new Statistics.RunStatistic {
 			stageRun = new Vector2 (stage, run), bestTime = time, numberOfDeaths = deaths, replayData = string.Empty });

@@ -132,11 +132,4 @@ public class StatisticsTests : World
 	}
 
 	static bool Unlocked (int stage, int run) { return Statistics.instance.IsRunUnlocked (stage, run); }
-
-	static void BehindTheDemoGate (Action test) {
-		bool demo = DeveloperSettings.isDemo;
-		DeveloperSettings.isDemo = false;
-		try { test (); }
-		finally { DeveloperSettings.isDemo = demo; }
-	}
 }

@@ -28,6 +28,33 @@ public abstract class World : IDisposable
 		Engine.Seconds (3f);
 	}
 
+	protected static PlayerScript Player { get { return Level.level.CurrentPlayer.GetComponent<PlayerScript> (); } }
+
+	/// <summary>Picks the demo menu's run at index as a person does and waits until the player stands on its start.</summary>
+	protected static PlayerScript StartDemoRun (int index) {
+		LoadGameplay ();
+		for (int i = 0; i < index; i++) { Stick ("Keyboard LeftStickVertical", -1f); }
+		Tap ("Keyboard South");
+		Engine.Seconds (3.5f);
+		return Player;
+	}
+
+	/// <summary>Builds a run straight through Level, as the menu does, and waits until its player has spawned.</summary>
+	protected static PlayerScript BuildRun (int stage, int run) {
+		LoadGameplay ();
+		Level.level.InstantiateRun (stage, run);
+		Engine.Seconds (2f);
+		return Player;
+	}
+
+	/// <summary>Runs a test behind the demo gate (the shipped build keeps isDemo true).</summary>
+	protected static void BehindTheDemoGate (Action test) {
+		bool demo = DeveloperSettings.isDemo;
+		DeveloperSettings.isDemo = false;
+		try { test (); }
+		finally { DeveloperSettings.isDemo = demo; }
+	}
+
 	protected static void Tap (string button) {
 		Input.SetButton (button, true);
 		Engine.Frame ();
