@@ -1,6 +1,6 @@
 // The start: does the engine's part. Loads the first scene, then reads commands on standard input and runs frames
 // at 60 a second of game time. Commands: press/release/tap <button>, axis <name> <value>, mouse <x> <y>,
-// mousedown, mouseup, click, wait <seconds>, screen, quit. Lines starting with # are comments.
+// mousedown, mouseup, click, suspend, resume (the app), wait <seconds>, screen, quit. Lines starting with # are comments.
 using System;
 using System.Globalization;
 using System.Linq;
@@ -28,6 +28,8 @@ static class Program
 			case "mousedown": Input.SetMouseButton (0, true); Engine.Frame (); break;
 			case "mouseup": Input.SetMouseButton (0, false); Engine.Frame (); break;
 			case "click": Input.SetMouseButton (0, true); Engine.Frame (); Input.SetMouseButton (0, false); Engine.Frame (); break;
+			case "suspend": Engine.ApplicationPause (true); Engine.Frame (); break;
+			case "resume": Engine.ApplicationPause (false); Engine.Frame (); break;
 			case "wait": Engine.Seconds (Number (rest)); break;
 			case "screen": Screen (); break;
 			case "quit": return;
