@@ -8,8 +8,6 @@ using Xunit;
 /// run 8 (the same layout in the "stage02" colours; its level 2 is level data 3).</summary>
 public class FeedbackTests : World
 {
-	const string Horizontal = "Keyboard LeftStickHorizontal", Vertical = "Keyboard LeftStickVertical";
-
 	/// <summary>Pushes the stick right, then lets it go: a jump to the right.</summary>
 	static void JumpRight () {
 		Input.SetAxis (Horizontal, 1f);

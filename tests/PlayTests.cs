@@ -7,8 +7,6 @@ using Xunit;
 /// start platform at x 0, a second platform at x 8 and the end point at x 16, all at y -6 or so.</summary>
 public class PlayTests : World
 {
-	const string Horizontal = "Keyboard LeftStickHorizontal", Vertical = "Keyboard LeftStickVertical";
-
 	static string Clock { get { return GameplayUI.gameplayUI.CurrentRunTimeFormatted; } }
 
 	/// <summary>Pushes the stick past 0.9 towards (x, y), then lets it go: the release below 0.88 jumps.</summary>

@@ -8,8 +8,6 @@ using Xunit;
 /// mouse on the items (one canvas unit is one screen pixel from the centre of the 1920 x 1080 screen).</summary>
 public class ScreenTests : World
 {
-	const string Vertical = "Keyboard LeftStickVertical", Horizontal = "Keyboard LeftStickHorizontal";
-
 	static Transform Menu { get { return HopikoMenu.menu.transform; } }
 	static string Text (string path) { return Menu.FindChild (path).GetComponent<Text> ().text; }
 

@@ -28,12 +28,14 @@ public abstract class World : IDisposable
 		Engine.Seconds (3f);
 	}
 
+	protected const string Horizontal = "Keyboard LeftStickHorizontal", Vertical = "Keyboard LeftStickVertical";
+
 	protected static PlayerScript Player { get { return Level.level.CurrentPlayer.GetComponent<PlayerScript> (); } }
 
 	/// <summary>Picks the demo menu's run at index as a person does and waits until the player stands on its start.</summary>
 	protected static PlayerScript StartDemoRun (int index) {
 		LoadGameplay ();
-		for (int i = 0; i < index; i++) { Stick ("Keyboard LeftStickVertical", -1f); }
+		for (int i = 0; i < index; i++) { Stick (Vertical, -1f); }
 		Tap ("Keyboard South");
 		Engine.Seconds (3.5f);
 		return Player;
