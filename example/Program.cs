@@ -32,10 +32,11 @@ static class Program
 			case "resume": Engine.ApplicationPause (false); Engine.Frame (); break;
 			case "wait": Engine.Seconds (Number (rest)); break;
 			case "screen": Screen (); break;
-			case "quit": return;
+			case "quit": Engine.ApplicationQuit (); return;
 			default: Console.WriteLine ("unknown command: " + line); break;
 			}
 		}
+		Engine.ApplicationQuit ();
 	}
 
 	static float Number (string text) { return float.Parse (text, CultureInfo.InvariantCulture); }

@@ -48,9 +48,14 @@ namespace UnityEngine
 
 		/// <summary>The host suspends (true) or resumes (false) the app: every active MonoBehaviour gets
 		/// OnApplicationPause, as Unity sends it.</summary>
-		public static void ApplicationPause (bool paused) {
+		public static void ApplicationPause (bool paused) { SendToAll ("OnApplicationPause", paused); }
+
+		/// <summary>The host quits: every active MonoBehaviour gets OnApplicationQuit, as Unity sends it.</summary>
+		public static void ApplicationQuit () { SendToAll ("OnApplicationQuit", null); }
+
+		static void SendToAll (string message, object value) {
 			foreach (Behaviour b in behaviours.ToArray ()) {
-				if (b is MonoBehaviour && b.awoken && b.isActiveAndEnabled) { Messages.Call (b, "OnApplicationPause", paused, true); }
+				if (b is MonoBehaviour && b.awoken && b.isActiveAndEnabled) { Messages.Call (b, message, value, true); }
 			}
 		}
 
