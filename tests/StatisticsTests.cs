@@ -120,7 +120,8 @@ public class StatisticsTests : World
 			LoadGameplay ();
 			Assert.Equal (5 * 13 + 1, Statistics.instance.runStatistics.Count);	// jobs.md 5.2 item 12
 			Assert.True (Unlocked (0, 1) && !Unlocked (1, 1));
-			Assert.Equal (20, BackgroundParticleManager.instance.transform.Cast<Transform> ().Count ());	// made on OnGameLoaded
+			// OnGameLoaded makes 20 background particles; more come when all are in flight
+			Assert.True (BackgroundParticleManager.instance.transform.Cast<Transform> ().Count () >= 20);
 		});
 	}
 
