@@ -81,6 +81,7 @@ namespace UnityEngine
 			deferredAwake = null;
 			loadingScene = null;
 			Time.Reset ();
+			Random.Reset ();
 			Input.Reset ();
 			SceneManager.Reset ();
 			PlayerPrefs.Reload ();

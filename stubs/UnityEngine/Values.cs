@@ -222,6 +222,9 @@ namespace UnityEngine
 	{
 		static System.Random random = new System.Random ();
 
+		// A fresh world (Engine.Reset, between tests) draws the same numbers every time.
+		internal static void Reset () { random = new System.Random (0); }
+
 		public static float value { get { return (float)random.NextDouble (); } }
 
 		// The float form includes max, the int form excludes it.
