@@ -57,15 +57,15 @@ public class ModeTests : World
 
 	// The game behind the demo gate with stage 1's runs (hardcore and speedrun too) unlocked from a blank save.
 	static void Unlocked (Vector2 unlockedRuns, Action test) {
-		DeveloperSettings.isDemo = false;
-		DeveloperSettings.unlockedRuns = unlockedRuns;
-		try {
-			LoadGameplay ();
-			test ();
-		} finally {
-			DeveloperSettings.isDemo = true;
-			DeveloperSettings.unlockedRuns = new Vector2 (0, 1);
-		}
+		BehindTheDemoGate (() => {
+			DeveloperSettings.unlockedRuns = unlockedRuns;
+			try {
+				LoadGameplay ();
+				test ();
+			} finally {
+				DeveloperSettings.unlockedRuns = new Vector2 (0, 1);
+			}
+		});
 	}
 
 	[Fact]

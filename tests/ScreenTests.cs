@@ -25,11 +25,6 @@ public class ScreenTests : World
 
 	static void Click (string path) { Click (Menu.FindChild (path)); }
 
-	static void Finish (int stage, int run, float time, int deaths) {
-		Statistics.instance.SubmitNewRunStatistics (new Statistics.RunStatistic {
-			stageRun = new Vector2 (stage, run), bestTime = time, numberOfDeaths = deaths, replayData = string.Empty });
-	}
-
 	[Fact]
 	public void RunSelectShowsTheSelectedFinishedRunsBestTimeAndDeaths () {
 		BehindTheDemoGate (() => {

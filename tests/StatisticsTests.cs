@@ -125,12 +125,5 @@ public class StatisticsTests : World
 		});
 	}
 
-	/// <summary>Submits a finished run as Level.CompleteRun does.</summary>
-	static void Finish (int stage, int run, float time = 20f, int deaths = 0, bool parred = false, bool gameboy = false) {
-		Statistics.instance.SubmitNewRunStatistics (new Statistics.RunStatistic {
-			stageRun = new Vector2 (stage, run), bestTime = time, numberOfDeaths = deaths,
-			parred = parred, gameboy = gameboy, replayData = string.Empty });
-	}
-
 	static bool Unlocked (int stage, int run) { return Statistics.instance.IsRunUnlocked (stage, run); }
 }

@@ -57,6 +57,13 @@ public abstract class World : IDisposable
 		finally { DeveloperSettings.isDemo = demo; }
 	}
 
+	/// <summary>Submits a finished run as Level.CompleteRun does.</summary>
+	protected static void Finish (int stage, int run, float time = 20f, int deaths = 0, bool parred = false, bool gameboy = false) {
+		Statistics.instance.SubmitNewRunStatistics (new Statistics.RunStatistic {
+			stageRun = new Vector2 (stage, run), bestTime = time, numberOfDeaths = deaths,
+			parred = parred, gameboy = gameboy, replayData = string.Empty });
+	}
+
 	protected static void Tap (string button) {
 		Input.SetButton (button, true);
 		Engine.Frame ();
