@@ -754,9 +754,11 @@ public static class Composition {
 		return item;
 	}
 
-	// Level's prefab list: built once ColorSchemes has woken, since PlayerScript's field initialisers read it.
+	// Level's prefab list: built at Start, once ColorSchemes and Level have loaded their files and the first run's scheme
+	// is set, since PlayerScript's and PlayerBody's field initialisers read colours from it.
 	class LevelPrefabList : MonoBehaviour {
-		void Awake () {
+		void Start () {
+			Level.level.ChangeColorScheme (1, 1);
 			GetComponent<Level> ().levelDataPrefabs = LevelPrefabs ();
 			GetComponent<ReplayPlayer> ().ghostPrefab = PlayerGhost ();
 		}
@@ -855,7 +857,7 @@ public static class Composition {
 
 		GameObject canvas = Node ("Canvas", cam.transform);
 		canvas.AddComponent<CameraCanvas> ();
-		GameplayUI gameplayUI = Node ("GameplayUI", canvas.transform).AddComponent<GameplayUI> ();
+		GameplayUI gameplayUI = Node ("Gameplay", canvas.transform).AddComponent<GameplayUI> ();
 		gameplayUI.transitionText = Ui<UnityEngine.UI.Text> (gameplayUI.transform, "TRANSITION TEXT");
 		gameplayUI.transitionText.gameObject.AddComponent<Animator> ();
 		gameplayUI.progressIconCompleteImage = new Sprite { name = "progressIconComplete" };
@@ -871,6 +873,11 @@ public static class Composition {
 		}
 		Words (summary.transform, "Screen/CONSOLE CLEAR TEXT", "ConsoleClear");
 		summary.continueText = Ui<UnityEngine.UI.Text> (summary.transform, "Screen/CONTINUE TEXT").gameObject;
+		Transform summaryButtons = summary.continueText.transform;
+		Item ("PLAY BUTTON", summaryButtons, new Vector3 (200f, -400f, 0f)).onEntered.AddListener (summary.ProgressToNextRun);
+		Item ("BACK BUTTON", summaryButtons, new Vector3 (-200f, -400f, 0f)).onEntered.AddListener (summary.ExitToMenu);
+		Item ("CENTRAL BACK BUTTON", summaryButtons, new Vector3 (0f, -400f, 0f)).onEntered.AddListener (summary.ExitToMenu);
+		foreach (SelectableMenuItem item in summaryButtons.GetComponentsInChildren<SelectableMenuItem> ()) { item.independantlySelectable = true; }	// the summary drives them, not HopikoMenu
 		Ui<UnityEngine.UI.Text> (summary.continueText.transform, "PLAY BUTTON/LABEL").text = "PLAY";
 		Ui<UnityEngine.UI.Text> (summary.continueText.transform, "BACK BUTTON/LABEL").text = "BACK";
 		Ui<UnityEngine.UI.Text> (summary.continueText.transform, "CENTRAL BACK BUTTON/LABEL").text = "BACK";
@@ -894,8 +901,7 @@ public static class Composition {
 		foreach (SelectableMenuItem item in pauseMenu.GetComponentsInChildren<SelectableMenuItem> ()) { item.independantlySelectable = true; }	// Pause drives them, not HopikoMenu
 		pauseMenu.gameObject.SetActive (false);
 
-		Menu (canvas.transform);
-		gameplayUI.transform.SetParent (canvas.transform.Find ("HopikoMenu/Gameplay"), false);	// the HUD is the menu's Gameplay screen
+		Menu (canvas.transform, gameplayUI.transform);
 	}
 
 	static ParticleBurst Burst (string name, Transform parent) {
@@ -910,9 +916,9 @@ public static class Composition {
 	}
 
 	// HopikoMenu and its screens, each a child named after its MenuScreens value.
-	static void Menu (Transform canvas) {
+	static void Menu (Transform canvas, Transform gameplayUI) {
 		GameObject go = Node ("HopikoMenu", canvas);
-		Node ("Gameplay", go.transform);
+		gameplayUI.SetParent (go.transform, false);	// the HUD is the menu's Gameplay screen
 		Node ("Transition", go.transform).AddComponent<Animator> ();
 		Node ("Full Screen Tint", go.transform);
 		Node ("Replay UI", go.transform);

@@ -109,7 +109,7 @@ public class RunTests : World
 	}
 
 	[Fact]
-	public void OutsideTheDemoAParredRunGoesIntoItsStatisticAndPlayStartsTheStagesNextRun () {
+	public void OutsideTheDemoAParredRunGoesIntoItsStatisticAndAClickOnPlayStartsTheStagesNextRun () {
 		DeveloperSettings.isDemo = false;
 		try {
 			LoadGameplay ();
@@ -134,7 +134,7 @@ public class RunTests : World
 			Assert.Equal (GameplayUI.gameplayUI.CurrentRunTime, run.bestTime);
 			Assert.True (run.parred && run.gameboy);
 
-			Tap ("Keyboard South");
+			Click (screen.Find ("CONTINUE TEXT/PLAY BUTTON"));
 			Engine.Seconds (3f);
 			Assert.False (screen.gameObject.activeSelf);
 			Assert.Equal (5, Level.level.CurrentRun);

@@ -11,18 +11,6 @@ public class ScreenTests : World
 	static Transform Menu { get { return HopikoMenu.menu.transform; } }
 	static string Text (string path) { return Menu.FindChild (path).GetComponent<Text> ().text; }
 
-	/// <summary>Clicks the item's centre with the mouse: canvas units are screen pixels from the screen's centre.</summary>
-	static void Click (Transform item) {
-		Vector3 at = new Vector3 (Screen.width / 2, Screen.height / 2, 0f);
-		for (Transform t = item; t.name != "Canvas"; t = t.parent) { at += t.localPosition; }
-		Input.mousePosition = at;
-		Engine.Frame ();
-		Input.SetMouseButton (0, true);
-		Engine.Frame ();
-		Input.SetMouseButton (0, false);
-		Engine.Frame ();
-	}
-
 	static void Click (string path) { Click (Menu.FindChild (path)); }
 
 	[Fact]

@@ -64,6 +64,18 @@ public abstract class World : IDisposable
 			parred = parred, gameboy = gameboy, replayData = string.Empty });
 	}
 
+	/// <summary>Clicks the item's centre with the mouse: canvas units are screen pixels from the screen's centre.</summary>
+	protected static void Click (Transform item) {
+		Vector3 at = new Vector3 (Screen.width / 2, Screen.height / 2, 0f);
+		for (Transform t = item; t.name != "Canvas"; t = t.parent) { at += t.localPosition; }
+		Input.mousePosition = at;
+		Engine.Frame ();
+		Input.SetMouseButton (0, true);
+		Engine.Frame ();
+		Input.SetMouseButton (0, false);
+		Engine.Frame ();
+	}
+
 	protected static void Tap (string button) {
 		Input.SetButton (button, true);
 		Engine.Frame ();

@@ -338,7 +338,16 @@ public class HopikoMenu : MonoBehaviour
         currentMenuScreen = screen;
 
         foreach (KeyValuePair<MenuScreens, GameObject> s in screens)
-            s.Value.SetActive(s.Key == screen);
+            Display(s.Key, s.Key == screen);
+    }
+
+    // The Gameplay screen is the HUD's GameplayUI, which starts coroutines while the screen is hidden: only its parts hide
+    void Display(MenuScreens screen, bool display)
+    {
+        if (screen != MenuScreens.Gameplay)
+            screens[screen].SetActive(display);
+        else
+            foreach (Transform part in screens[screen].transform) part.gameObject.SetActive(display);
     }
 
     IEnumerator StartRun(int stage, int run)
@@ -404,7 +413,7 @@ public class HopikoMenu : MonoBehaviour
 
     public void CurrentMenuDisplay(bool display)
     {
-        screens[currentMenuScreen].SetActive(display);
+        Display(currentMenuScreen, display);
     }
 
     public void DisplayReplayUI(bool display)
