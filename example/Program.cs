@@ -52,6 +52,7 @@ static class Program
 		if (HopikoMenu.menu && HopikoMenu.menu.CurrentSelected) {
 			Console.WriteLine ("  selected " + HopikoMenu.menu.CurrentSelected.name);
 		}
+		Console.WriteLine ("  camera at " + Camera.main.transform.position);
 		if (Level.level && Level.level.CurrentPlayer) {
 			Console.WriteLine ("  player at " + Level.level.CurrentPlayer.transform.position);
 		}

@@ -33,8 +33,14 @@ public static class Composition {
 			Glass<LongGlassPlatform> ("longGlassPlatform", longSize, 1), Glass<LongGlassPlatformSided> ("longGlassPlatformSided", longSize, 2),
 			OnOff (), TimedSpikey (), Blaster (), Clamps (), Bounce (),
 			PlainSpikey (), SpikeyLaser (), SpikeyTurret (), Follow (), BlastGate (), BigShape (), Gameboy (),
-			DirectionSign ("directionSign1", 0, 1), DirectionSign ("directionSign2", 1, 2)
+			DirectionSign ("directionSign1", 0, 1), DirectionSign ("directionSign2", 1, 2),
+			Marker<FixedCameraScript> ("fixedCamera1"), Marker<CameraWeight> ("cameraWeight1")
 		});
+	}
+
+	// a level object that is just its script, nothing drawn
+	static GameObject Marker<T> (string name) where T : Component, new () {
+		return Node (name, null).AddComponent<T> ().gameObject;
 	}
 
 	// ---- the prefabs the gameplay scene's singletons hold ----

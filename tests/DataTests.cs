@@ -21,6 +21,10 @@ public class DataTests : World
 		Assert.Equal ("shortPlatform", second.name);	// levelDataReplaceIndex: "s"
 		float gn = DeveloperSettings.goldenNumber;
 		Assert.Equal (new Vector2 (129f * gn, -97f * gn), (Vector2)second.localPosition);
+		// level 2's "v" (a start velocity), its "fc" (the camera's fixed point there); level 3's "l" (its weight object)
+		Assert.Equal (new Vector2 (60f * gn, 0f), Level.level.LevelObjectIndex[1][3].GetComponent<PlatformProperties> ().startVelocity);
+		Assert.Equal (new Vector2 (194f * gn, -40f * gn), Level.level.CurrentCamera.fixedCameras[1]);
+		Assert.Equal (Level.level.LevelObjectIndex[2][3].gameObject, Level.level.LevelObjectIndex[2][2].GetComponent<PlatformProperties> ().weightObject);
 	}
 
 	[Fact]

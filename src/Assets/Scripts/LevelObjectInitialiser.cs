@@ -40,6 +40,13 @@ public class LevelObjectInitialiser : MonoBehaviour
 	public void OnPlayerDeath()
 	{
 		spinning = false;
+
+		Rigidbody2D rb = GetComponent<Rigidbody2D>();
+
+		if(rb != null)
+		{
+			rb.angularVelocity = 0f;
+		}
 	}
 
 	public void ResetToStartPoint()
