@@ -770,17 +770,6 @@ public static class Composition {
 		}
 	}
 
-	// The UI canvas in Screen Space - Camera, as Unity keeps it: just in front of the camera, one unit a screen pixel
-	// with (0, 0) at the screen's centre, so the mouse meets the items' colliders where they are shown.
-	class CameraCanvas : MonoBehaviour {
-		void Awake () { LateUpdate (); }
-		void LateUpdate () {
-			float unit = 2f * transform.parent.GetComponent<Camera> ().orthographicSize / Screen.height;
-			transform.localPosition = new Vector3 (0f, 0f, 1f);
-			transform.localScale = new Vector3 (unit, unit, 1f);
-		}
-	}
-
 	// A screen the scene kept active for its scripts' Start (RunCompleteScreen finds its Animators in it, which
 	// GetComponentInChildren does only in active objects), hidden from the first frame on until the code shows it.
 	class HiddenAfterStart : MonoBehaviour {
@@ -861,8 +850,8 @@ public static class Composition {
 		audio.trackList.Add (Track ("Stage Three", new Vector2 (3, 1)));	// locked until a stage 3 run is complete
 		audio.creditsTrack = Clip ("Credits", 120f);
 
-		GameObject canvas = Node ("Canvas", cam.transform);
-		canvas.AddComponent<CameraCanvas> ();
+		GameObject canvas = Node ("Canvas", null);
+		canvas.AddComponent<Canvas> ().worldCamera = cam.GetComponent<Camera> ();
 		GameplayUI gameplayUI = Node ("Gameplay", canvas.transform).AddComponent<GameplayUI> ();
 		gameplayUI.transitionText = Ui<UnityEngine.UI.Text> (gameplayUI.transform, "TRANSITION TEXT");
 		gameplayUI.transitionText.gameObject.AddComponent<Animator> ();

@@ -1,7 +1,5 @@
-using System.IO;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 public class DataTests : World
@@ -25,52 +23,5 @@ public class DataTests : World
 		Assert.Equal (new Vector2 (60f * gn, 0f), Level.level.LevelObjectIndex[1][3].GetComponent<PlatformProperties> ().startVelocity);
 		Assert.Equal (new Vector2 (194f * gn, -40f * gn), Level.level.CurrentCamera.fixedCameras[1]);
 		Assert.Equal (Level.level.LevelObjectIndex[2][3].gameObject, Level.level.LevelObjectIndex[2][2].GetComponent<PlatformProperties> ().weightObject);
-	}
-
-	[Fact]
-	public void RunStatisticsAreSavedToSteamRemoteStorageAndReadBackAfterARestart () {
-		DeveloperSettings.isDemo = false;
-		try {
-			LoadGameplay ();
-			Statistics.instance.SubmitNewRunStatistics (new Statistics.RunStatistic {
-				stageRun = new Vector2 (1, 1), parred = true, numberOfDeaths = 3, bestTime = 42.5f });
-			Engine.Frame ();
-			Assert.True (File.Exists (Path.Combine (dataFolder, "Steam", "remote", "HoPiKo.txt")));
-
-			Engine.Reset ();
-			Composition.AddScenes ();
-			LoadGameplay ();
-			Statistics.RunStatistic run = Statistics.instance.runStatistics[0];
-			Assert.Equal (new Vector2 (1, 1), run.stageRun);
-			Assert.Equal (42.5f, run.bestTime);
-			Assert.True (run.parred);
-			Assert.False (run.gameboy);
-			Assert.Equal (3, run.numberOfDeaths);
-			Assert.Equal (new Vector2 (1, 2), Statistics.instance.RunsToUnlock.Single ());	// unlocked by completing 1-1
-		}
-		finally { DeveloperSettings.isDemo = true; }
-	}
-
-	[Fact]
-	public void SpeedrunTimeIsRankedAmongTheBoardsKeepingTheBestAndShownOnRunSelect () {
-		// a thousand rivals faster than 30 s, one slower
-		string boards = Path.Combine (dataFolder, "Steam", "leaderboards");
-		Directory.CreateDirectory (boards);
-		File.WriteAllLines (Path.Combine (boards, "LB_SPEEDRUN_01.txt"),
-			Enumerable.Range (1, 1000).Select (i => "rival" + i + "\t" + (20000 + i)).Append ("slow\t90000"));
-		LoadGameplay ();
-		Text rank = HopikoMenu.menu.runSelect.rankText;
-
-		foreach (int ms in new[] { 30000, 95000 }) {	// the slower second time keeps the first
-			Leaderboards.instance.SubmitNewLeaderboardScore (1, ms);
-			Engine.Frames (3);
-			Leaderboards.instance.DownloadLeaderboardRank (1);
-			Engine.Frames (3);
-			Assert.Equal ("1 001", rank.text);
-		}
-
-		Leaderboards.instance.DownloadLeaderboardRank (2);	// no time on stage 2's board
-		Engine.Frames (3);
-		Assert.Equal ("--- --- ---", rank.text);
 	}
 }

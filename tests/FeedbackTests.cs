@@ -49,6 +49,7 @@ public class FeedbackTests : World
 		Engine.Seconds (5f);
 		Assert.Equal (2, Level.level.CurrentLevel);
 		Assert.Equal (platformLayer02, next.color);
+		Assert.Equal (Color.magenta, ColorSchemes.colorSchemes.GetColor ("noSuchColour"));	// a key the scheme lacks
 	}
 
 	[Fact]

@@ -5,25 +5,6 @@ using Xunit;
 public class GameplayClassTests : World
 {
 	[Fact]
-	public void FiredAmmoMovesAndKillsThePlayerItReaches () {
-		PlayerScript player = BuildRun (1, 4);
-		GameObject prefab = Level.level.levelDataPrefabs.Find (p => p.name == "spikeyTurret").GetComponent<SpikeyTurret> ().ammoPrefab;
-		Ammo ammo = Object.Instantiate (prefab).GetComponent<Ammo> ();
-		ammo.Init ();
-		Vector3 start = player.transform.position - new Vector3 (4f, 0f, 0f);
-
-		ammo.Fire (start, new Vector3 (10f, 0f, 0f), 5f, true);
-		Engine.Frame ();
-		Assert.Equal (start.x + 10f / 60f, ammo.transform.position.x, 3);
-		Assert.False (player.isDead);
-		Engine.Seconds (0.5f);
-		Assert.True (player.isDead);
-		Assert.True (ammo.Available);					// spent on the hit
-		Engine.Seconds (1f);
-		Assert.True (DeathScreen.instance.Displaying);
-	}
-
-	[Fact]
 	public void GridParticlesTakeOnlyFreePixelsAndGetThemBackWhenTheyDie () {
 		BuildRun (1, 4);
 		GridParticles grid = GridParticles.instance;

@@ -7,17 +7,6 @@ using Xunit;
 // Issue 12: the tutorial run, hardcore and speedrun (behind the demo gate) with the speedrun leaderboard, and replays.
 public class ModeTests : World
 {
-	// Runs frames until the current level's player has spawned and may jump (Level.levelInPlayDelegate).
-	static PlayerScript InPlay () {
-		bool inPlay = false;
-		Action mark = () => inPlay = true;
-		Level.level.levelInPlayDelegate += mark;
-		for (int i = 0; i < 1200 && !inPlay; i++) { Engine.Frame (); }
-		Level.level.levelInPlayDelegate -= mark;
-		Assert.True (inPlay, "no player came into play");
-		return Level.level.CurrentPlayer.GetComponent<PlayerScript> ();
-	}
-
 	static void Jump (PlayerScript player, float angle) {
 		player.AttemptJump (angle);
 		Engine.Seconds (1.5f);
@@ -165,6 +154,9 @@ public class ModeTests : World
 			Assert.Contains ("local\t" + Mathf.FloorToInt (speedrun.bestTime * 1000), File.ReadAllLines (board));
 			Assert.Equal (HopikoMenu.MenuScreens.RunSelect, HopikoMenu.menu.currentMenuScreen);
 			Assert.Equal ("2", HopikoMenu.menu.runSelect.rankText.text);
+			Leaderboards.instance.DownloadLeaderboardRank (2);	// no time on stage 2's board
+			Engine.Frames (3);
+			Assert.Equal ("--- --- ---", HopikoMenu.menu.runSelect.rankText.text);
 		});
 	}
 

@@ -20,10 +20,7 @@ public class PlatformTests : World
 			DeveloperSettings.forceLoadLevel = Array.IndexOf (demoLevels[run], id) + 1;
 			SceneManager.LoadScene ("gameplay");
 			Engine.Frame ();
-			bool inPlay = false;
-			Level.level.levelInPlayDelegate += () => inPlay = true;
-			for (int i = 0; i < 600 && !inPlay; i++) { Engine.Frame (); }
-			Assert.True (inPlay);
+			InPlay ();
 		} finally {
 			DeveloperSettings.autoStartStageRun = Vector2.zero;
 			DeveloperSettings.forceLoadLevel = 0;
@@ -236,15 +233,20 @@ public class PlatformTests : World
 	}
 
 	[Fact]
-	public void TurretFiresAfterTheLevelStartsAndFollowWakesChasesAndExplodesOnThePlayer () {
+	public void TurretsShotKillsThePlayerItMeetsAndFollowWakesChasesAndExplodesOnThePlayer () {
 		Play (11);
 		Assert.Empty (UnityEngine.Object.FindObjectsOfType<Ammo> ());
 		Engine.Seconds (0.2f);	// the first shot comes at 0.75 of fireDelay (1 s) after the first landing, 0.65 s before play
-		Assert.Single (UnityEngine.Object.FindObjectsOfType<Ammo> ());
-		Engine.Seconds (0.8f);
 		Ammo shot = Assert.Single (UnityEngine.Object.FindObjectsOfType<Ammo> ());
-		Assert.True (shot.transform.position.x > -8f);
-		Assert.Equal (-8.99f, shot.transform.position.y, 1);
+		Assert.Equal (-8.99f, shot.transform.position.y, 1);	// flying right under the platforms
+		Engine.Seconds (0.3f);
+		Jump (220f);						// down and left, into its way
+		Assert.True (Player.isDead);
+		Assert.True (shot.Available);		// spent on the hit
+
+		Engine.Seconds (1f);
+		Stick (Horizontal, 1f);				// restart
+		InPlay ();
 		Transform follow = Piece ("follow1").transform;
 		Vector3 rest = follow.position;
 		Engine.Seconds (0.5f);

@@ -110,11 +110,10 @@ public class RunTests : World
 
 	[Fact]
 	public void OutsideTheDemoAParredRunGoesIntoItsStatisticAndAClickOnPlayStartsTheStagesNextRun () {
-		DeveloperSettings.isDemo = false;
-		try {
+		BehindTheDemoGate (() => {
 			LoadGameplay ();
 			foreach (Vector2 done in new[] { new Vector2 (0, 1), new Vector2 (1, 1), new Vector2 (1, 2), new Vector2 (1, 3) }) {
-				Statistics.instance.SubmitNewRunStatistics (new Statistics.RunStatistic { stageRun = done, bestTime = 30f });
+				Finish ((int)done.x, (int)done.y, 30f);
 			}
 			HopikoMenu.menu.TransitionToMenu ("StageSelect");
 			Engine.Seconds (1.5f);
@@ -140,7 +139,6 @@ public class RunTests : World
 			Assert.Equal (5, Level.level.CurrentRun);
 			Assert.Equal (1, Level.level.CurrentLevel);
 			Assert.True (Level.level.CurrentPlayer);
-		}
-		finally { DeveloperSettings.isDemo = true; }
+		});
 	}
 }

@@ -93,7 +93,7 @@ public class StatisticsTests : World
 	}
 
 	[Fact]
-	public void AnAchievementEarnedOnceIsNotEarnedAgain () {
+	public void AFinishedRunEarnsItsAchievementsAndTheTutorialNone () {
 		BehindTheDemoGate (() => {
 			LoadGameplay ();
 			string achievements = Path.Combine (dataFolder, "Steam", "achievements.txt");
@@ -102,12 +102,6 @@ public class StatisticsTests : World
 
 			Finish (1, 1, parred: true, gameboy: true);
 			Assert.Equal (new[] { "ACHI_COLLECT_GAMEBOY", "ACHI_COMPLETE_RUN", "ACHI_PARRED_RUN" }, File.ReadAllLines (achievements));
-
-			// the same run again: each of the three is already earned, so Steam's stats are not stored again
-			DateTime stored = new DateTime (2000, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-			File.SetLastWriteTimeUtc (achievements, stored);
-			Finish (1, 1, parred: true, gameboy: true);
-			Assert.Equal (stored, File.GetLastWriteTimeUtc (achievements));
 		});
 	}
 

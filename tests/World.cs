@@ -41,6 +41,17 @@ public abstract class World : IDisposable
 		return Player;
 	}
 
+	/// <summary>Runs frames until the current level's player has spawned and may jump (Level.levelInPlayDelegate).</summary>
+	protected static PlayerScript InPlay () {
+		bool inPlay = false;
+		Action mark = () => inPlay = true;
+		Level.level.levelInPlayDelegate += mark;
+		for (int i = 0; i < 1200 && !inPlay; i++) { Engine.Frame (); }
+		Level.level.levelInPlayDelegate -= mark;
+		Assert.True (inPlay, "no player came into play");
+		return Level.level.CurrentPlayer.GetComponent<PlayerScript> ();
+	}
+
 	/// <summary>Builds a run straight through Level, as the menu does, and waits until its player has spawned.</summary>
 	protected static PlayerScript BuildRun (int stage, int run) {
 		LoadGameplay ();

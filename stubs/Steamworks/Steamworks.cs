@@ -23,14 +23,10 @@ namespace Steamworks
 	public struct LeaderboardFindResult_t
 	{
 		public SteamLeaderboard_t m_hSteamLeaderboard;
-		public byte m_bLeaderboardFound;
 	}
 
 	public struct LeaderboardScoreUploaded_t
 	{
-		public byte m_bSuccess;
-		public int m_nScore;
-		public int m_nGlobalRankNew;
 	}
 
 	public struct LeaderboardScoresDownloaded_t
@@ -42,7 +38,6 @@ namespace Steamworks
 	public struct LeaderboardEntry_t
 	{
 		public int m_nGlobalRank;
-		public int m_nScore;
 	}
 
 	public static class SteamAPI
@@ -128,8 +123,7 @@ namespace Steamworks
 		public static SteamAPICall_t FindLeaderboard (string pchLeaderboardName) {
 			if (!boards.Contains (pchLeaderboardName)) { boards.Add (pchLeaderboardName); }
 			return SteamAPI.Complete (new LeaderboardFindResult_t {
-				m_hSteamLeaderboard = new SteamLeaderboard_t { m_SteamLeaderboard = (ulong)boards.IndexOf (pchLeaderboardName) + 1 },
-				m_bLeaderboardFound = 1
+				m_hSteamLeaderboard = new SteamLeaderboard_t { m_SteamLeaderboard = (ulong)boards.IndexOf (pchLeaderboardName) + 1 }
 			});
 		}
 
@@ -160,10 +154,7 @@ namespace Steamworks
 				File.WriteAllLines (BoardFile (hSteamLeaderboard),
 					scores.Select (p => p.Key + "\t" + p.Value.ToString (CultureInfo.InvariantCulture)));
 			}
-			return SteamAPI.Complete (new LeaderboardScoreUploaded_t {
-				m_bSuccess = 1, m_nScore = nScore,
-				m_nGlobalRankNew = RankOf (scores, LocalUser)
-			});
+			return SteamAPI.Complete (new LeaderboardScoreUploaded_t ());
 		}
 
 		/// <summary>Global around user: the entries from the user's rank + nRangeStart to rank + nRangeEnd
@@ -173,7 +164,7 @@ namespace Steamworks
 			int rank = RankOf (scores, LocalUser);
 			List<LeaderboardEntry_t> entries = new List<LeaderboardEntry_t> ();
 			for (int r = Math.Max (1, rank + nRangeStart); rank > 0 && r <= Math.Min (scores.Count, rank + nRangeEnd); r++) {
-				entries.Add (new LeaderboardEntry_t { m_nGlobalRank = r, m_nScore = scores[r - 1].Value });
+				entries.Add (new LeaderboardEntry_t { m_nGlobalRank = r });
 			}
 			downloads[++lastDownload] = entries.ToArray ();
 			return SteamAPI.Complete (new LeaderboardScoresDownloaded_t {
@@ -211,7 +202,6 @@ namespace Steamworks
 		}
 
 		public static bool SetAchievement (string pchName) { Achieved.Add (pchName); return true; }
-		public static bool ClearAchievement (string pchName) { Achieved.Remove (pchName); return true; }
 
 		public static bool GetAchievement (string pchName, out bool pbAchieved) {
 			pbAchieved = Achieved.Contains (pchName);

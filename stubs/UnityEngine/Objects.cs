@@ -158,7 +158,6 @@ namespace UnityEngine
 
 		public void SendMessage (string methodName) { SendMessage (methodName, null, SendMessageOptions.RequireReceiver); }
 		public void SendMessage (string methodName, SendMessageOptions options) { SendMessage (methodName, null, options); }
-		public void SendMessage (string methodName, object value) { SendMessage (methodName, value, SendMessageOptions.RequireReceiver); }
 
 		public void SendMessage (string methodName, object value, SendMessageOptions options) {
 			if (!activeInHierarchy) { return; }
@@ -193,7 +192,6 @@ namespace UnityEngine
 		public T[] GetComponentsInChildren<T> () { return gameObject.GetComponentsInChildren<T> (); }
 		public T[] GetComponentsInChildren<T> (bool includeInactive) { return gameObject.GetComponentsInChildren<T> (includeInactive); }
 		public void SendMessage (string methodName) { gameObject.SendMessage (methodName); }
-		public void SendMessage (string methodName, object value) { gameObject.SendMessage (methodName, value); }
 		public void SendMessage (string methodName, object value, SendMessageOptions options) { gameObject.SendMessage (methodName, value, options); }
 		public void BroadcastMessage (string methodName, SendMessageOptions options) { gameObject.BroadcastMessage (methodName, options); }
 		public void BroadcastMessage (string methodName, object value, SendMessageOptions options) { gameObject.BroadcastMessage (methodName, value, options); }

@@ -11,17 +11,14 @@ namespace UnityEngine
 		bool emissionEnabled = true;
 		[NonSerialized] bool playing;
 
-		/// <summary>Stand-in addition for the host: particles emitted by Emit since the last Clear.</summary>
-		[NonSerialized] public int emitted;
-
 		public bool isPlaying { get { return playing; } }
 		public EmissionModule emission { get { return new EmissionModule (this); } }
 
 		public void Play () { playing = true; }
 		public void Stop () { playing = false; }
 		public void Pause () { playing = false; }
-		public void Clear () { emitted = 0; }
-		public void Emit (int count) { emitted += count; }
+		public void Clear () { }
+		public void Emit (int count) { }
 
 		/// <summary>A view of the system's emission settings: writes go through to the system.</summary>
 		public struct EmissionModule

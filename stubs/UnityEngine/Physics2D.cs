@@ -8,7 +8,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public enum RigidbodyInterpolation2D { None, Interpolate, Extrapolate }
+	public enum RigidbodyInterpolation2D { Interpolate }
 
 	public struct LayerMask
 	{

@@ -83,14 +83,11 @@ namespace UnityEngine
 		}
 	}
 
+	// Nothing is drawn: the line keeps its points (a point set outside their count is an error, as in Unity).
 	public class LineRenderer : Renderer
 	{
 		List<Vector3> positions = new List<Vector3> { Vector3.zero, Vector3.zero };
 
-		public Color startColor = Color.white, endColor = Color.white;
-		public float startWidth = 1f, endWidth = 1f;
-
-		public int positionCount { get { return positions.Count; } }
 		public Vector3 GetPosition (int index) { return positions[index]; }
 
 		public void SetVertexCount (int count) {
@@ -102,8 +99,8 @@ namespace UnityEngine
 			if (index >= 0 && index < positions.Count) { positions[index] = position; }
 			else { Debug.LogError ("LineRenderer.SetPosition index out of bounds!"); }
 		}
-		public void SetColors (Color start, Color end) { startColor = start; endColor = end; }
-		public void SetWidth (float start, float end) { startWidth = start; endWidth = end; }
+		public void SetColors (Color start, Color end) { }
+		public void SetWidth (float start, float end) { }
 	}
 
 	public class TrailRenderer : Renderer

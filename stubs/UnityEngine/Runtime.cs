@@ -54,7 +54,7 @@ namespace UnityEngine
 		public static void DrawLine (Vector3 start, Vector3 end, Color color) { }
 	}
 
-	public enum RuntimePlatform { OSXEditor, OSXPlayer, WindowsPlayer, WindowsEditor, LinuxPlayer }
+	public enum RuntimePlatform { OSXEditor, OSXPlayer, LinuxPlayer }
 
 	public enum SystemLanguage { English, French, German, Russian, Spanish, Unknown }
 

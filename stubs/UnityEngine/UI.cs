@@ -1,5 +1,5 @@
-// Stand-in for Unity's UI (UnityEngine.UI: Graphic, Image, Text, Selectable, Button; UnityEngine.RectTransform;
-// UnityEngine.Events.UnityEvent). Written from the game's calls; nothing is drawn, the state is kept.
+// Stand-in for Unity's UI (UnityEngine.UI: Graphic, Image, Text, Selectable, Button; UnityEngine.RectTransform,
+// UnityEngine.Canvas; UnityEngine.Events.UnityEvent). Written from the game's calls; nothing is drawn, the state is kept.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine.Events;
@@ -22,6 +22,24 @@ namespace UnityEngine
 		public Vector3 localScale { get { return transform.localScale; } set { transform.localScale = value; } }
 		public Transform FindChild (string path) { return transform.FindChild (path); }
 	}
+
+	/// <summary>A canvas in Screen Space - Camera: each frame it stands one unit in front of worldCamera, turned as it
+	/// is, one unit a screen pixel with (0, 0) at the screen's centre, so the mouse meets the UI's colliders where they
+	/// are shown.</summary>
+	public sealed class Canvas : Behaviour
+	{
+		public Camera worldCamera;
+
+		void Awake () { LateUpdate (); }
+
+		void LateUpdate () {
+			Transform view = worldCamera.transform;
+			float unit = 2f * worldCamera.orthographicSize / Screen.height;
+			transform.position = view.position + view.rotation * Vector3.forward;
+			transform.rotation = view.rotation;
+			transform.localScale = new Vector3 (unit, unit, 1f);
+		}
+	}
 }
 
 namespace UnityEngine.Events
@@ -34,7 +52,6 @@ namespace UnityEngine.Events
 		readonly List<UnityAction> listeners = new List<UnityAction> ();
 
 		public void AddListener (UnityAction call) { listeners.Add (call); }
-		public void RemoveListener (UnityAction call) { listeners.Remove (call); }
 
 		public void Invoke () {
 			foreach (UnityAction call in listeners.ToArray ()) { call (); }

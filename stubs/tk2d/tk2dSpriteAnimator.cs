@@ -1,7 +1,7 @@
 // Stand-in for 2D Toolkit's sprite animation (tk2dSpriteAnimator, tk2dSpriteAnimationClip). Written from the game's
 // calls. There is no animation library data: a clip is made on first use of its name (1 frame at 30 fps, no events)
-// and the composition may set it up beforehand through library / GetClipByName. A clip plays once, advanced by
-// Time.deltaTime, raising AnimationEventTriggered on each frame it reaches that carries an event.
+// unless the composition has put it in the library. A clip plays once, advanced by Time.deltaTime, raising
+// AnimationEventTriggered on each frame it reaches that carries an event; the library's first clip is the default.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -19,7 +19,6 @@ public class tk2dSpriteAnimationClip
 public class tk2dSpriteAnimator : MonoBehaviour
 {
 	public List<tk2dSpriteAnimationClip> library = new List<tk2dSpriteAnimationClip> ();
-	public int defaultClipId;
 	public bool playAutomatically;
 
 	public Action<tk2dSpriteAnimator, tk2dSpriteAnimationClip, int> AnimationEventTriggered;
@@ -29,11 +28,10 @@ public class tk2dSpriteAnimator : MonoBehaviour
 	float clipTime;
 	bool playing;
 
-	public tk2dSpriteAnimationClip CurrentClip { get { return currentClip; } }
 	public bool Playing { get { return playing; } }
 
-	public tk2dSpriteAnimationClip DefaultClip {
-		get { return defaultClipId >= 0 && defaultClipId < library.Count ? library[defaultClipId] : null; }
+	tk2dSpriteAnimationClip DefaultClip {
+		get { return library.Count > 0 ? library[0] : null; }
 	}
 
 	// The sprite this animator drives (Unity's RequireComponent adds one if missing).
@@ -41,7 +39,7 @@ public class tk2dSpriteAnimator : MonoBehaviour
 		get { return GetComponent<tk2dBaseSprite> () ?? gameObject.AddComponent<tk2dSprite> (); }
 	}
 
-	public tk2dSpriteAnimationClip GetClipByName (string clipName) {
+	tk2dSpriteAnimationClip GetClipByName (string clipName) {
 		tk2dSpriteAnimationClip clip = library.Find (c => c.name == clipName);
 		if (clip == null) {
 			clip = new tk2dSpriteAnimationClip { name = clipName };
