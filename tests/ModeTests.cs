@@ -107,9 +107,7 @@ public class ModeTests : World
 			Assert.Equal ("7|50", GameplayUI.gameplayUI.transitionText.text);
 
 			InPlay ().Die ();
-			Engine.Seconds (1f);
-			Stick ("Keyboard LeftStickHorizontal", 1f);
-			InPlay ();
+			Restart ();
 			Assert.True (Level.level.HardcoreMode);
 			Assert.Equal (new[] { 1, 1, 1 }, new[] { Level.level.CurrentRun, Level.level.CurrentLevel, Level.level.CurrentHardcoreLevel });
 			Assert.Equal ("1|50", GameplayUI.gameplayUI.transitionText.text);
@@ -125,9 +123,7 @@ public class ModeTests : World
 
 			InPlay ().Die ();
 			float clock = GameplayUI.gameplayUI.CurrentRunTime;
-			Engine.Seconds (1f);
-			Stick ("Keyboard LeftStickHorizontal", 1f);
-			InPlay ();
+			Restart ();
 			Assert.True (Level.level.SpeedrunMode);
 			Assert.Equal (new[] { 2, 1, 6 }, new[] { Level.level.CurrentRun, Level.level.CurrentLevel, Level.level.CurrentSpeedrunLevel });
 			Assert.Equal ("6|50", GameplayUI.gameplayUI.transitionText.text);
@@ -172,9 +168,7 @@ public class ModeTests : World
 				player.AttemptJump (90f);
 				Engine.Seconds (0.5f);
 				player.Die ();
-				Engine.Seconds (1f);
-				Stick ("Keyboard LeftStickHorizontal", 1f);
-				player = InPlay ();
+				player = Restart ();
 				Jump (player, 0f);
 				Jump (player, 0f);
 				NextLevel ();

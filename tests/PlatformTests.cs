@@ -244,9 +244,7 @@ public class PlatformTests : World
 		Assert.True (Player.isDead);
 		Assert.True (shot.Available);		// spent on the hit
 
-		Engine.Seconds (1f);
-		Stick (Horizontal, 1f);				// restart
-		InPlay ();
+		Restart ();
 		Transform follow = Piece ("follow1").transform;
 		Vector3 rest = follow.position;
 		Engine.Seconds (0.5f);

@@ -52,6 +52,14 @@ public abstract class World : IDisposable
 		return Level.level.CurrentPlayer.GetComponent<PlayerScript> ();
 	}
 
+	/// <summary>After a death: waits for the death screen, restarts with the stick as a player does, and returns the
+	/// new player once it is in play.</summary>
+	protected static PlayerScript Restart () {
+		Engine.Seconds (1f);
+		Stick (Horizontal, 1f);
+		return InPlay ();
+	}
+
 	/// <summary>Builds a run straight through Level, as the menu does, and waits until its player has spawned.</summary>
 	protected static PlayerScript BuildRun (int stage, int run) {
 		LoadGameplay ();
