@@ -25,4 +25,16 @@ public class EngineTests : World
 		Assert.Equal (InputController.InputTypes.Gamepad, InputController.ActiveInputType);
 		Assert.Equal (InputController.UITargetPlatform.XBO, InputController.ActiveUITargetPlatform);
 	}
+
+	[Fact]
+	public void OnTheXboxOneTargetThePadIsRead () {
+		DeveloperSettings.targetPlatform = DeveloperSettings.TargetPlatform.XBO;
+		try {
+			LoadGameplay ();
+			Input.SetButton ("Gamepad South", true);
+			Engine.Frame ();
+			Assert.True (InputController.SouthDown);
+		}
+		finally { DeveloperSettings.targetPlatform = DeveloperSettings.TargetPlatform.Steam; }
+	}
 }

@@ -87,6 +87,22 @@ public class FeedbackTests : World
 	}
 
 	[Fact]
+	public void APlayerComesWithItsGlowHalfSeenAndItsLayersKeepTheirDepthsAfterTheSpawnFlash () {
+		StartDemoRun (1);
+		DieAndShowRestart ();
+		float glowAlpha = 0f;
+		float[] depths = null;
+		Level.level.levelStartDelegate += () => {
+			glowAlpha = Player.GetComponent<PlayerBody> ().playerGlow.color.a;
+			depths = Depths (Player.GetComponent<PlayerBody> ());
+		};
+		Tap ("Keyboard South");								// restart: a new player
+		Engine.Seconds (2f);								// its spawn's tracer colour is over
+		Assert.Equal (0.5f, glowAlpha);
+		Assert.Equal (depths, Depths (Player.GetComponent<PlayerBody> ()));
+	}
+
+	[Fact]
 	public void ALandingLightsGridPixelsWhereThePlayerLands () {
 		PlayerScript player = StartDemoRun (1);
 		for (int i = 0; i < 600 && LitPixels (p => true) > 30; i++) { Engine.Frame (); }	// room in the pool the background's bursts share
@@ -141,6 +157,10 @@ public class FeedbackTests : World
 		}
 		Assert.True (Player.isDead);
 		return brightest;
+	}
+
+	static float[] Depths (PlayerBody body) {
+		return body.playerLayers.Select (l => l.transform.localPosition.z).Concat (new[] { body.playerGlow.transform.localPosition.z }).ToArray ();
 	}
 
 	static int LitPixels (System.Func<Vector2, bool> where) {

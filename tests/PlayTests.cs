@@ -38,10 +38,13 @@ public class PlayTests : World
 		GameObject start = player.grabbedObject;
 		Assert.True (start && GameVars.hasStarted);
 		string clock = Clock;
+		Vector3 startPosition = start.transform.position;
+		start.GetComponent<PlatformProperties> ().noKickback = true;	// the platform's own setting: the jump does not push it back
 
 		Drag (100f, 0f);
 		Assert.Null (player.grabbedObject);
 		Engine.Seconds (0.5f);
+		Assert.Equal (startPosition, start.transform.position);
 
 		Assert.False (player.isDead);
 		Assert.NotEqual (start, player.grabbedObject);
@@ -49,6 +52,23 @@ public class PlayTests : World
 		Assert.Equal ("top", player.LandedSide);
 		Assert.Equal (player.grabbedObject.transform.position.x, player.transform.position.x, 1f);
 		Assert.NotEqual (clock, Clock);
+	}
+
+	[Fact]
+	public void OfTwoPlatformsInReachTheClosestIsGrabbedAndTakesTheLanding () {
+		PlayerScript player = StartDemoRun (1);
+		PlatformProperties next = Object.FindObjectsOfType<PlatformProperties> ().First (p => p.transform.parent.gameObject == Level.level.CurrentLevelObject && Mathf.Abs (p.transform.position.x - 8f) < 0.5f);
+		PlatformProperties above = ((GameObject)Object.Instantiate (next.gameObject)).GetComponent<PlatformProperties> ();
+		above.transform.SetParent (next.transform.parent);
+		above.transform.position = next.transform.position + new Vector3 (0f, 2.5f, 0f);	// the flight passes between the two, nearer this one
+
+		Flick (1f, 0f);
+		for (int i = 0; i < 60 && !player.grabbedObject; i++) { Engine.Frame (); }
+		Assert.Equal (above.gameObject, player.grabbedObject);
+		Assert.True (above.isGrabbed);
+		Assert.Equal ("bottom", above.landedSide);
+		Assert.False (next.isGrabbed);
+		Assert.Null (next.landedSide);
 	}
 
 	[Fact]

@@ -458,8 +458,6 @@ public class PlayerScript : MonoBehaviour
 			if(arrowFlashTimer != null)
 				arrowFlashTimer.Cancel();
 
-			grabbedProperties = null;
-
 			destroyedPlatform = true;
 
 			jumpFrameNumber = 1;
@@ -646,6 +644,8 @@ public class PlayerScript : MonoBehaviour
 
 				ResetLockOn();
 			}
+
+			grabbedProperties = null;
 		}
 
 		playerTrail.StartJump(jumpNumber);
@@ -961,6 +961,8 @@ public class PlayerScript : MonoBehaviour
 
 			if(grabbedProperties == null)
 				return;
+
+			grabbingPlatform = grabbedProperties;
 
 			if(grabbedProperties.weightObject != null)
 			{

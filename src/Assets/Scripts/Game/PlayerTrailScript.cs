@@ -38,7 +38,7 @@ public class PlayerTrailScript : MonoBehaviour {
         myTransform.localEulerAngles = Vector3.zero;
         myTransform.localScale = Vector3.one;
 
-        for (int i = 1; i < trs.Length; i++) {
+        for (int i = 0; i < trs.Length; i++) {
             trs[i].Clear();
         }
     }

@@ -16,9 +16,9 @@ public class PlayerBody : MonoBehaviour {
 	{
 		playerLayers = GetComponentsInChildren<tk2dSpriteAnimator>();
 		playerGlow = transform.FindChild("playerGlow").GetComponent<tk2dSprite>();
-		SetPlayerBodyColors();
-
 		glowColor.a = .5f;
+
+		SetPlayerBodyColors();
 	}
 
 	public void SetVisible(bool cond)
@@ -51,11 +51,13 @@ public class PlayerBody : MonoBehaviour {
 		for(int i = 0; i < playerLayers.Length; i++)
 		{
 			playerLayers[i].GetComponent<tk2dSprite>().color = isGhost ? ghostColor : ColorSchemes.colorSchemes.GetColor("playerLayer0" + (i+1));
-			playerLayers[i].transform.localPosition += Vector3.forward * (DeveloperSettings.subLayerZIncrements * (playerLayers.Length - i));
+			Transform layer = playerLayers[i].transform;
+			layer.localPosition = new Vector3(layer.localPosition.x, layer.localPosition.y, DeveloperSettings.subLayerZIncrements * (playerLayers.Length - i));
 		}
 
 		playerGlow.color = isGhost ? Color.clear : glowColor;
-		playerGlow.transform.localPosition += Vector3.forward * DeveloperSettings.GetLayerZ("playerGlow");
+		Transform glow = playerGlow.transform;
+		glow.localPosition = new Vector3(glow.localPosition.x, glow.localPosition.y, DeveloperSettings.GetLayerZ("playerGlow"));
     }
 
 	public void MakeTracerColor() {

@@ -147,6 +147,9 @@ public class InputController : MonoBehaviour {
 		else if (DeveloperSettings.targetPlatform == DeveloperSettings.TargetPlatform.PS4) {
 			GetPS4Input();
 		}
+		else if (DeveloperSettings.targetPlatform == DeveloperSettings.TargetPlatform.XBO) {
+			GetXBOInput();
+		}
 	}
 
 	void LateUpdate() {
@@ -236,7 +239,7 @@ public class InputController : MonoBehaviour {
 
 		rightShoulderDown = Input.GetButtonDown("Keyboard RightShoulder");
 
-		if (AnyStick != Vector2.zero || Options || SouthDown || SouthUp) {
+		if (AnyStick != Vector2.zero || Options || SouthDown || SouthUp || NorthUp || NorthDown || EastUp || EastDown || WestUp || WestDown || LeftShoulderDown || RightShoulderDown) {
 			ActiveInputType = InputTypes.Keyboard;
 			ButtonPressedThisFrame = true;
 			InputThisFrame = true;
