@@ -65,6 +65,22 @@ public class FeedbackTests : World
 	}
 
 	[Fact]
+	public void MusicStopsOnTheWayBackToTheMenuAndPlaysAgainInTheNextRun () {
+		BehindTheDemoGate (() => {
+			BuildRun (1, 4);
+			Engine.Frame ();
+			AudioSource music = MusicSource ();
+			Assert.True (music.isPlaying);
+			Level.level.ExitToMenu ();
+			Engine.Seconds (1f);
+			Assert.False (music.isPlaying);
+			Level.level.InstantiateRun (1, 4);
+			Engine.Seconds (2f);
+			Assert.True (music.isPlaying);
+		});
+	}
+
+	[Fact]
 	public void AGamepadPressAfterTheMouseSwitchesTheInputAndThePromptsGlyphs () {
 		StartDemoRun (1);
 		Text restart = DieAndShowRestart ();
@@ -174,6 +190,10 @@ public class FeedbackTests : World
 	}
 
 	// lets the playing track run out: the playlist picks the next
+	static AudioSource MusicSource () {
+		return AudioManager.audioManager.GetComponentsInChildren<AudioSource> ().Single (s => s.clip && s.clip.length > 60f);
+	}
+
 	static string NextTrack () {
 		AudioSource music = AudioManager.audioManager.GetComponentsInChildren<AudioSource> ().Single (s => s.isPlaying && s.clip && s.clip.length > 60f);
 		music.time = music.clip.length;

@@ -15,6 +15,7 @@ public class LanguageTests : World
 
 			Language.SetNewLanguage (Language.Languages.fr);
 			Assert.Equal ("PARCOURS", Language.Get ("Run"));
+			Assert.Equal ("NoSuchText", Language.Get ("NoSuchText"));	// an id the file lacks shows as itself
 
 			InputController.ActiveInputType = InputController.InputTypes.Mouse;
 			Assert.Equal ("CLIQUEZ POUR RECOMMENCER", Language.Get ("Restart"));

@@ -255,6 +255,13 @@ public class PlatformTests : World
 		for (int i = 0; i < 180 && !Player.isDead; i++) { Engine.Frame (); }
 		Assert.True (Player.isDead);
 		Assert.False (follow.GetComponent<Collider2D> ().enabled);
+
+		Level.level.ExitToMenu ();			// the run goes, with the follower and the explosion's sound on it
+		Engine.Frame ();
+		for (int i = 0; i < 24; i++) {
+			object sound = AudioManager.PlayClipAndReturn ("land01", false);
+			Assert.True (sound == null || (AudioObject)sound);	// a source handed out is alive
+		}
 	}
 
 	[Fact]

@@ -13,11 +13,12 @@ public class StatisticsTests : World
 		LoadGameplay ();
 		Finish (1, 4, time: 20f, deaths: 2, parred: true, gameboy: true);
 		Finish (1, 4, time: 15f, deaths: 3);
+		Finish (1, 4, time: 0f, deaths: 1);	// a run left unfinished: only its deaths, as Level.ExitToMenu submits them
 
 		Assert.Equal (2, PlayerPrefs.GetInt ("(1.0, 4.0) Completed"));
 		Assert.Equal (1, PlayerPrefs.GetInt ("(1.0, 4.0) Parred"));
 		Assert.Equal (1, PlayerPrefs.GetInt ("(1.0, 4.0) Gameboy"));
-		Assert.Equal (5, PlayerPrefs.GetInt ("(1.0, 4.0) Deaths"));
+		Assert.Equal (6, PlayerPrefs.GetInt ("(1.0, 4.0) Deaths"));
 		Assert.Equal (15f, PlayerPrefs.GetFloat ("(1.0, 4.0) Best Time"));
 		Assert.False (Statistics.instance.GetRunStatistic (1, 4).Complete);	// the demo keeps no save data
 

@@ -87,6 +87,10 @@ public class Language : MonoBehaviour {
 		
 		string langKey = language.currentLanguage.ToString();
 		
+		if (sentence == null || sentence.Element(langKey) == null) {
+			return id;
+		}
+
 		if (sentence.Element(langKey).HasElements) {
 			return sentence.Element(language.currentLanguage.ToString()).Element(InputController.ActiveUITargetPlatform.ToString()).Value;
 		} else {

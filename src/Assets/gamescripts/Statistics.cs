@@ -709,7 +709,7 @@ public class Statistics : MonoBehaviour
             PlayerPrefs.SetInt( updateData.stageRun.ToString()+" Deaths", PlayerPrefs.GetInt(updateData.stageRun.ToString()+" Deaths")+updateData.numberOfDeaths);
             
             float thisTime = PlayerPrefs.GetFloat( updateData.stageRun.ToString()+" Best Time" );
-            if (thisTime == 0 || thisTime > updateData.bestTime)
+            if (updateData.bestTime > 0 && (thisTime == 0 || thisTime > updateData.bestTime))
                 PlayerPrefs.SetFloat( updateData.stageRun.ToString()+" Best Time", updateData.bestTime );
         }
     }

@@ -51,7 +51,7 @@ public class BackgroundParticle : MonoBehaviour
         Level.level.runLoadedDelegate += GetColors;   
     }
 
-    private void Destroy()
+    private void OnDestroy()
     {
         Level.level.runLoadedDelegate -= GetColors;
     }

@@ -149,7 +149,7 @@ public class GameplayUI : MonoBehaviour
 		transitionAnimator = transitionText.GetComponent<Animator>();
 	}
 
-	private void Destroy()
+	private void OnDestroy()
 	{
 		Level.level.runLoadedDelegate -= InitialiseUI;
 		Level.level.levelInPlayDelegate -= StartClock;
@@ -572,7 +572,7 @@ public class GameplayUI : MonoBehaviour
 				}
 			}
 
-			if (Level.level.CurrentAlternateModeLevel < 50)
+			if (Level.level.CurrentAlternateModeLevel <= 50)
 			{
 				Helpers.ImageAlpha(speedrunProgressIconBoxes[Level.level.CurrentAlternateModeLevel - 1], 1f);
 			}

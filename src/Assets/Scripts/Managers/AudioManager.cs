@@ -226,6 +226,12 @@ public class AudioManager : MonoBehaviour
     {
         for (int i = 0; i < audioObjects.Count; i++)
         {
+            if (audioObjects[i] == null) // destroyed with an object it was attached to: a new one takes its place
+            {
+                audioObjects.RemoveAt(i);
+                InstantiateAudioObject();
+                audioObjects[audioObjects.Count - 1].Volume = sfxVolume / 3f;
+            }
             if (!audioObjects[i].IsPlaying)
             {
                 return audioObjects[i];
@@ -290,7 +296,7 @@ public class AudioManager : MonoBehaviour
     {
         if (currentPlaylistSetting != PlaylistSettings.Loop)
         {
-            if (!musicAudioSource.isPlaying)
+            if (!musicAudioSource.isPlaying && !musicStopped)
             {
                 PlayNextTrack();
             }
@@ -403,6 +409,7 @@ public class AudioManager : MonoBehaviour
     {
         SwitchTrackType(TrackTypes.Main);
         currentPlaylistSetting = displayPlaylistSetting;
+        musicStopped = false;
     }
 
     [System.Serializable]

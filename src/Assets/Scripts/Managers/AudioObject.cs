@@ -22,7 +22,7 @@ public class AudioObject : MonoBehaviour {
             myTransform.parent = attachTo.transform;
             myTransform.localPosition = Vector3.zero;
             if (!loop)
-            { StartCoroutine("OnClipComplete", clip.length); }
+            { StartCoroutine("OnClipComplete", clip.length / myAudioSource.pitch); }
         }
         if (!loop)
         {

@@ -60,7 +60,7 @@ public class Floater : MonoBehaviour
 
     void Start() {  // sets all the initial values
         // add randomisation based on golden number
-        lightDust = ColorSchemes.colorSchemes.GetColor("warp", false);
+        lightDust = ColorSchemes.colorSchemes.GetColor("lightDust", false);
         bgLayer01 = ColorSchemes.colorSchemes.GetColor("bgLayer01", false);
         warpColor = ColorSchemes.colorSchemes.GetColor("warp", false);
         maxDistance *= gn;
