@@ -154,10 +154,13 @@ public class Spikey : MonoBehaviour
 			exploded = true;
 			myCollider.enabled = false;
 
-			explodeEm.enabled = false;
-			explodeParticles.Clear();
-			explodeEm.enabled = true;
-			explodeParticles.Play();
+			if (explodeParticles)
+			{
+				explodeEm.enabled = false;
+				explodeParticles.Clear();
+				explodeEm.enabled = true;
+				explodeParticles.Play();
+			}
 
 			int tocker = 0;
 			float endTime = Time.time + 0.25f;
@@ -184,8 +187,11 @@ public class Spikey : MonoBehaviour
 	{
 		if(exploded)
 		{
-			explodeEm.enabled = false;
-			explodeParticles.Clear();
+			if (explodeParticles)
+			{
+				explodeEm.enabled = false;
+				explodeParticles.Clear();
+			}
 			
 			exploded = false;
 			myCollider.enabled = true;

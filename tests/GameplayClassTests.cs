@@ -21,6 +21,25 @@ public class GameplayClassTests : World
 	}
 
 	[Fact]
+	public void ADataLinePassesItsHeadToItsTailAtMostOnceInTwoSeconds () {
+		LoadGameplay ();
+		Transform manager = DataLineManager.instance.transform;
+		Transform[] heads = manager.Cast<Transform> ().ToArray ();
+		System.Collections.Generic.Dictionary<Transform, int> lastShift = new System.Collections.Generic.Dictionary<Transform, int> ();
+		for (int frame = 0; frame < 60 * 20; frame++) {
+			Engine.Frame ();
+			foreach (Transform head in manager.Cast<Transform> ().Except (heads)) {	// the old head went to the tail, under this one
+				Transform line = head.GetComponentsInChildren<Transform> ().OrderBy (t => t.name).First ();	// "Data Line 0", the line's first sprite
+				int last;
+				Assert.False (lastShift.TryGetValue (line, out last) && frame - last < 120, "a line shifted twice within 2 s");
+				lastShift[line] = frame;
+			}
+			heads = manager.Cast<Transform> ().ToArray ();
+		}
+		Assert.NotEmpty (lastShift);
+	}
+
+	[Fact]
 	public void CameraScriptIsLevelsCameraAndFollowsThePlayer () {
 		LoadGameplay ();
 		Assert.Same (Camera.main.GetComponent<CameraScript> (), Level.level.CurrentCamera);

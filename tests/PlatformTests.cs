@@ -211,8 +211,9 @@ public class PlatformTests : World
 		// its lights blink as their random kind says (two of the seven kinds stay still, so look at more of them)
 		for (int i = 0; i < 8; i++) { UnityEngine.Object.Instantiate (console.lightControllerPrefab).transform.SetParent (console.transform, false); }
 		Engine.Frame ();
-		console.gameObject.BroadcastMessage ("Transitioning", 1f, SendMessageOptions.DontRequireReceiver);	// as the level got in play
 		tk2dSprite[] lights = console.GetComponentsInChildren<PlatformLights> ().Select (l => l.transform.Find ("Light").GetComponent<tk2dSprite> ()).ToArray ();
+		Assert.Contains (lights, l => l.color.a > 0f);	// lit before any transition reached them
+		console.gameObject.BroadcastMessage ("Transitioning", 1f, SendMessageOptions.DontRequireReceiver);	// as the level got in play
 		Color[] was = lights.Select (l => l.color).ToArray ();
 		bool blinked = false;
 		for (int i = 0; i < 60; i++) { Engine.Frame (); blinked |= lights.Where ((l, k) => l.color != was[k]).Any (); }

@@ -14,6 +14,7 @@ public class PlatformSpritesDrop : MonoBehaviour
 	List<Color> dropSpritesColor = new List<Color>();
 
 	public float verticalSpeed = 0.2f;
+	float startVerticalSpeed;
 	public float spriteGravity = 1f;
 	float alpha = 1f;
 	bool hitPlatform = false;
@@ -36,6 +37,7 @@ public class PlatformSpritesDrop : MonoBehaviour
 		dropSpritesMainParent = transform.FindChild("Drop Sprites").transform;
 		dropSpritesMainParentPos = dropSpritesMainParent.localPosition;
 		dropSpritesMainParentRot = dropSpritesMainParent.localEulerAngles;
+		startVerticalSpeed = verticalSpeed;
 		Transform[] transforms = dropSpritesMainParent.GetComponentsInChildren<Transform>();
 		foreach (Transform t in transforms)
 		{
@@ -160,7 +162,7 @@ public class PlatformSpritesDrop : MonoBehaviour
 			dropSpriteParents[i].localPosition = dropSpriteParentsPos[i];
 			dropSpriteParents[i].localEulerAngles = dropSpriteParentsRot[i];
 		}
-		verticalSpeed = 0f;
+		verticalSpeed = startVerticalSpeed;
 		alpha = 1f;
 		for (int i = 0; i < dropSprites.Count; i++)
 		{

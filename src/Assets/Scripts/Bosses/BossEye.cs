@@ -211,7 +211,7 @@ public class BossEye : MonoBehaviour
 			if(inShock)
 			{
 				float newAngle = UnityEngine.Random.Range(1f, 360f);
-				float mag = CoronaNumber(Random.Range(1, 2));
+				float mag = CoronaNumber(Random.Range(1f, 2f));
 
 				Vector2 result = Helpers.GetPower(newAngle, mag);
 				

@@ -42,12 +42,16 @@ public class PlatformLights : MonoBehaviour {
 		glowColor.a = 0.3f;
 		glowSprite.color = glowColor;
 
+		activeOnColor = OnColor;
 		EnableLight(true);		
 	}
 
 	 public void Transitioning(float lerp) 
 	 {
 		activeOnColor = Color.Lerp(BkgBlurAndGradient.instance.GradientEndColor, OnColor, lerp);
+		if (lightIsOn && lightSprite != null) {
+			EnableLight(true);
+		}
    	 }
 
 

@@ -122,7 +122,7 @@ public class DataLineManager : MonoBehaviour {
 		}
 
 		void Update () {
-			for (int i = 0; i < dataLines.Count; i++) { dataLines[i].UpdateDataLines(); }
+			for (int i = 0; i < dataLines.Count; i++) { DataLine dataLine = dataLines[i]; dataLine.UpdateDataLines(); dataLines[i] = dataLine; }
 		}
 
 		void CreateNewDataLine (DataLine dataLine, bool addToDataLineList, int newSpriteCount, float yPos) {

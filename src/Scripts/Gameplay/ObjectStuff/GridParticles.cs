@@ -77,7 +77,7 @@ public class GridParticles : MonoBehaviour
     }
 
     void SpawnLand() {
-        int randomAngle = Random.Range(0, 5) * 90;
+        int randomAngle = Random.Range(0, 4) * 90;
         Land(Vector2.zero, randomAngle);
     }
 
@@ -231,12 +231,12 @@ public class GridParticles : MonoBehaviour
         int whichToDo = Random.Range(1, 3);
 
         if (whichToDo == 1) {
-            int randomAngle = Random.Range(0, 5) * 90;
+            int randomAngle = Random.Range(0, 4) * 90;
             ActivatePixelWithDirection(pos, randomAngle, 20);
             ActivatePixelWithDirection(pos + new Vector2(gridSize, gridSize), randomAngle, 20);
             ActivatePixelWithDirection(pos + new Vector2(gridSize * 2, gridSize * 2), randomAngle, 20);
         } else if (whichToDo == 2) {
-            int randomAngle = Random.Range(0, 5) * 90;
+            int randomAngle = Random.Range(0, 4) * 90;
             ActivatePixelWithDirection(pos, randomAngle, 20);
         }
     }
