@@ -226,7 +226,7 @@ public class AudioManager : MonoBehaviour
     {
         for (int i = 0; i < audioObjects.Count; i++)
         {
-            if (audioObjects[i] == null) // destroyed with an object it was attached to: a new one takes its place
+            while (audioObjects[i] == null) // destroyed with an object it was attached to: a new one takes its place
             {
                 audioObjects.RemoveAt(i);
                 InstantiateAudioObject();
