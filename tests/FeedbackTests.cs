@@ -189,11 +189,11 @@ public class FeedbackTests : World
 		return start.transform.Find ("Layers").GetComponentsInChildren<tk2dSprite> ()[1];
 	}
 
-	// lets the playing track run out: the playlist picks the next
 	static AudioSource MusicSource () {
 		return AudioManager.audioManager.GetComponentsInChildren<AudioSource> ().Single (s => s.clip && s.clip.length > 60f);
 	}
 
+	// lets the playing track run out: the playlist picks the next
 	static string NextTrack () {
 		AudioSource music = AudioManager.audioManager.GetComponentsInChildren<AudioSource> ().Single (s => s.isPlaying && s.clip && s.clip.length > 60f);
 		music.time = music.clip.length;

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -25,7 +26,7 @@ public class GameplayClassTests : World
 		LoadGameplay ();
 		Transform manager = DataLineManager.instance.transform;
 		Transform[] heads = manager.Cast<Transform> ().ToArray ();
-		System.Collections.Generic.Dictionary<Transform, int> lastShift = new System.Collections.Generic.Dictionary<Transform, int> ();
+		Dictionary<Transform, int> lastShift = new Dictionary<Transform, int> ();
 		for (int frame = 0; frame < 60 * 20; frame++) {
 			Engine.Frame ();
 			foreach (Transform head in manager.Cast<Transform> ().Except (heads)) {	// the old head went to the tail, under this one
