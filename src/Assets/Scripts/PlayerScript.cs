@@ -102,7 +102,7 @@ public class PlayerScript : MonoBehaviour
 	private bool headingForSomething = false;
 
 	private bool dontDriftDie = false;
-	private bool hasValidJumpAngle = false;
+	private bool hasInvalidJumpAngle = false;
 	private bool hasVisibleJumpAngle = false;
 
 	private string jumpAnimation;
@@ -214,7 +214,7 @@ public class PlayerScript : MonoBehaviour
 		Color tracerColor = ColorSchemes.colorSchemes.GetColor("tracer");
 		tracerColor.a = 0.25f;
 
-		GameObject bubble = (GameObject)Instantiate(pixelSprite);
+		GameObject bubble = Instantiate(pixelSprite);
 		bubble.transform.position = myTransform.position;
 		bubble.GetComponent<tk2dSprite>().color = tracerColor;
 		
@@ -231,7 +231,7 @@ public class PlayerScript : MonoBehaviour
 		Color tracerColor = ColorSchemes.colorSchemes.GetColor("warp");
 		tracerColor.a = 0.35f;
 
-		GameObject bubble = (GameObject)Instantiate(pixelSprite);
+		GameObject bubble = Instantiate(pixelSprite);
 
 		float randomAngle = Helpers.RandomAngle();
 		float randomDistance = UnityEngine.Random.Range(0, 3);
@@ -409,7 +409,6 @@ public class PlayerScript : MonoBehaviour
 			return;
 
 		Vector2 pos = myTransform.localPosition;
-		float currentAngle = myTransform.eulerAngles.z;
 
 		if(invalid)
 		{
@@ -428,8 +427,6 @@ public class PlayerScript : MonoBehaviour
 				}
 			}
 		}
-
-		bool destroyedPlatform = false;
 
 		if (GameVars.hasStarted && mHingeJoint2D != null)
 		{
@@ -458,8 +455,6 @@ public class PlayerScript : MonoBehaviour
 			if(arrowFlashTimer != null)
 				arrowFlashTimer.Cancel();
 
-			destroyedPlatform = true;
-
 			jumpFrameNumber = 1;
 
 			mHingeJoint2D.enabled = false;
@@ -483,7 +478,7 @@ public class PlayerScript : MonoBehaviour
 				if(isMarioKartStart || isTap || grabbingPlatform.isRocket)
 				{
 					jumpNumber = 6;
-					jumpMultiplier = 1.4f;
+					jumpMultiplier = maxJumpMultiplier;
 					GameVars.jumpMultiplier = jumpMultiplier;
 				}
 
@@ -583,9 +578,6 @@ public class PlayerScript : MonoBehaviour
 
 				Vector2 force = Helpers.GetPower(angle, speed);
 
-				float xOffset = 0;
-				float yOffset = 0;
-
 				SetVisible(true);
 
 				float newAngle = angle + 180;
@@ -594,7 +586,7 @@ public class PlayerScript : MonoBehaviour
 				lastAngle = angle - 90f;
 				hasJumped = true;
 
-				rb.velocity = new Vector2(force.x + xOffset, force.y + yOffset);
+				rb.velocity = force;
 
 				if(isTap)
 				{
@@ -986,7 +978,6 @@ public class PlayerScript : MonoBehaviour
 			if(Level.level.onPlayerLandDelegate != null)
 				Level.level.onPlayerLandDelegate();
 
-			Vector3 oldPos = new Vector3(lastPos.x, lastPos.y, myTransform.eulerAngles.z);
 			Squat();
 			playerBody.PlayAnimation("stand");
 
@@ -1038,7 +1029,7 @@ public class PlayerScript : MonoBehaviour
 			{
 				float pWidth = (platformBox.size.x * 0.9f);
 				float pHeight = (platformBox.size.y);
-				Vector2 fromPos = (Vector2)obj.transform.position;
+				Vector2 fromPos = obj.transform.position;
 
 				if(grabbingPlatform && grabbingPlatform.shape != Vector2.zero)
 				{
@@ -1149,11 +1140,6 @@ public class PlayerScript : MonoBehaviour
 
 				gameObject.transform.localPosition = new Vector3(resultPosition.x, resultPosition.y, gameObject.transform.localPosition.z);
 
-
-				Vector2 newVecPosition = new Vector3(resultPosition.x, resultPosition.y, gameObject.transform.localPosition.z);
-
-
-				float posDistance = Vector2.Distance(lastPos, newVecPosition);
 
 				Vector2 connectedAnchor = resultPosition - new Vector2(obj.transform.position.x, obj.transform.position.y);
 
@@ -1314,7 +1300,7 @@ public class PlayerScript : MonoBehaviour
 		Color col1 = ColorSchemes.colorSchemes.GetColor("lightDust");
 		col1.a = 0.9f;
 
-		GameObject bubble1 = (GameObject)Instantiate(pixelSprite);
+		GameObject bubble1 = Instantiate(pixelSprite);
 		bubble1.transform.position = myTransform.position;
 		bubble1.GetComponent<tk2dSprite>().color = col1;
 		
@@ -1326,7 +1312,7 @@ public class PlayerScript : MonoBehaviour
 
 		Destroy(bubble1, 0.1f);
 
-		GameObject bubble2 = (GameObject)Instantiate(pixelSprite);
+		GameObject bubble2 = Instantiate(pixelSprite);
 		bubble2.transform.position = myTransform.position;
 		bubble2.GetComponent<tk2dSprite>().color = col1;
 
@@ -1350,7 +1336,7 @@ public class PlayerScript : MonoBehaviour
 		Color tracerColor = ColorSchemes.colorSchemes.GetColor("tracer");
 		tracerColor.a = 0.5f;
 
-		GameObject bubble = (GameObject)Instantiate(pixelSprite);
+		GameObject bubble = Instantiate(pixelSprite);
 		bubble.transform.position = myTransform.position;
 		bubble.GetComponent<tk2dSprite>().color = tracerColor;
 
@@ -1363,7 +1349,7 @@ public class PlayerScript : MonoBehaviour
 
 		Destroy(bubble, 0.15f);
 
-		GameObject bubble2 = (GameObject)Instantiate(pixelSprite);
+		GameObject bubble2 = Instantiate(pixelSprite);
 		bubble2.transform.position = myTransform.position;
 		bubble2.GetComponent<tk2dSprite>().color = tracerColor;
 
@@ -1527,13 +1513,9 @@ public class PlayerScript : MonoBehaviour
 			return;
 
 		
-		float angle = myTransform.eulerAngles.z + 90f;
-		float magnitude = 1200f * gn;
-
 		Level.level.CurrentCamera.Shake();
 		ScreenFlash.screenFlash.Flash(0.5f, HopEase.Easing.Quadratic.Out);
 
-		Vector2 rotationForce = Helpers.GetPower(angle, magnitude);
 		AddTimer(TimerManager.CreateTimer(PunchStage3, 50));
 		canSkip = true;
 	}
@@ -1726,8 +1708,6 @@ public class PlayerScript : MonoBehaviour
 
 				if(totalSpeed > 0)
 				{
-					float RAYLength = 570f * gn;
-
 					Vector2 rotate1 = Helpers.GetPower(angle + 90f, aimingCheckAmount * 2);
 
 					RaycastHit2D hit = Physics2D.Raycast(pos, rotate1.normalized, aimingCheckAmount, 9);
@@ -1778,14 +1758,6 @@ public class PlayerScript : MonoBehaviour
 				}
 			}
 
-			bool found = false;
-
-			// PLAYER IS ON PLATFORM
-			if (grabbedObject != null)
-			{
-				found = true;
-			}
-
 			float grabObjAngle;
 
 			if (grabbedObject != null)
@@ -1806,7 +1778,6 @@ public class PlayerScript : MonoBehaviour
 				float closestDistance = 99999;
 				Vector2 closestPoint = Vector2.zero;
 				GameObject closestFoundObject = null;
-				Vector2 startPoint = myTransform.position;
 				float ownGrabReach = grabReach;
 
 				if(notGrabbedYet)
@@ -1825,11 +1796,8 @@ public class PlayerScript : MonoBehaviour
 					
 					float ownRAYLength = ownGrabReach;
 
-					bool boost = false;
-
 					if(smallestValue > -bound && smallestValue < bound)
 					{
-						boost = true;
 						ownRAYLength *= 1.5f * Mathf.Clamp(Helpers.CoronaDT, 1f, 2f);
 
 						if(isTap)
@@ -2038,13 +2006,13 @@ public class PlayerScript : MonoBehaviour
 
 					Array.Sort(diffs);
 
-					float a = angle + diffs[3];
-					float c = angle + diffs[0];
+					float maxCornerAngle = angle + diffs[3];
+					float minCornerAngle = angle + diffs[0];
 
 					if(leftDirection)
-						angle = c;
+						angle = minCornerAngle;
 					else
-						angle = a;
+						angle = maxCornerAngle;
 
 					ray = MakeRay(pos, angle, true);
 
@@ -2188,10 +2156,10 @@ public class PlayerScript : MonoBehaviour
 		Vector2 input = InputController.ActiveStick;
 		lookAround = InputController.SecondaryStick;
 
-		float a = input.magnitude;
-		float c = controllerPower - a;
+		float stickPower = input.magnitude;
+		float powerDrop = controllerPower - stickPower;
 		
-		controllerPower = a;
+		controllerPower = stickPower;
 
 		float magn = Mathf.Ceil(input.magnitude * 10f) * 0.1f;
 
@@ -2218,7 +2186,7 @@ public class PlayerScript : MonoBehaviour
 				float angle = Helpers.AngleOf(startTouch, input);
 				float magnitude = (Vector2.Distance(startTouch, input) / 200);
 				
-				if(c < 0.1f)
+				if(powerDrop < 0.1f)
 				{
 					SetAimingAngle(angle, magnitude);
 
@@ -2589,8 +2557,6 @@ public class PlayerScript : MonoBehaviour
 
 		List<hit> hits = new List<hit>();
 
-		Vector2 startPosition = myTransform.localPosition;
-
 		for(int i = 1; i < tries; i++)
 		{
 			float rAngle = angle + (byDegrees * i);
@@ -2743,31 +2709,30 @@ public class PlayerScript : MonoBehaviour
 		Aiming = false;
 	}
 
-	private void isValidJumpAngle(float angle)
+	private void CheckJumpAngle(float angle)
 	{
-		bool validJump = false;
+		bool invalidJump = false;
 
 		float playerAngle = Helpers.AbsAngle(myTransform.eulerAngles.z + 90);
 
-		float amount = 90;
-		float amount2 = 120;
-		float amount3 = 120;
+		float validRange = 120;
+		float visibleRange = 120;
 
 		float diff = Mathf.DeltaAngle(angle, playerAngle);
-		float result = Helpers.MaxMin(diff, amount2, -amount2);
+		float result = Helpers.MaxMin(diff, validRange, -validRange);
 
 		if(diff == result)
 		{
-			validJump = false;
+			invalidJump = false;
 		}
 		else
 		{
-			validJump = true;
+			invalidJump = true;
 		}
 
-		hasValidJumpAngle = validJump;
+		hasInvalidJumpAngle = invalidJump;
 
-		float result2 = Helpers.MaxMin(diff, amount3, -amount3);
+		float result2 = Helpers.MaxMin(diff, visibleRange, -visibleRange);
 
 		if(diff != result2)
 		{
@@ -2782,8 +2747,7 @@ public class PlayerScript : MonoBehaviour
 		{
 			if(grabbedProperties.canJumpThrough)
 			{
-				validJump = true;
-				hasValidJumpAngle = false;
+				hasInvalidJumpAngle = false;
 				hasVisibleJumpAngle = true;
 			}
 		}
@@ -2875,7 +2839,7 @@ public class PlayerScript : MonoBehaviour
 		if(grabbedObject != null && canJump)
 		{
 			canSquat = true;
-			Jump(angle, false, hasValidJumpAngle);
+			Jump(angle, false, hasInvalidJumpAngle);
 		}
 		else
 		{
@@ -2912,7 +2876,7 @@ public class PlayerScript : MonoBehaviour
 			aimAngle = value;
 			aimingArrow.localEulerAngles = new Vector3(0, 0, value - myTransform.eulerAngles.z - 90);
 
-			isValidJumpAngle(value);
+			CheckJumpAngle(value);
 		}
 	}	
 

@@ -25,7 +25,7 @@ public class PlayerTrail : MonoBehaviour {
         follow = gameObject.GetComponent<PlayerFollowTrail>();
 
         for (int i = 0; i < poolSize; i++) {
-            GameObject trailObj = (GameObject)Instantiate (tail);
+            GameObject trailObj = Instantiate (tail);
             trailObj.name = "Player Trail " + i;
 
             trails.Add(trailObj.GetComponent<PlayerTrailScript>());

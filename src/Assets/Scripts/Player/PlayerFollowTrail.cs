@@ -23,7 +23,7 @@ public class PlayerFollowTrail : MonoBehaviour {
 
 	void Start() {
 		for (int i = 0; i < poolSize; i++) {
-			GameObject go = (GameObject)Instantiate(tail);
+			GameObject go = Instantiate(tail);
 			go.name = "Player Follow Trail " + i;
 			go.transform.SetParent(Level.level.CurrentLevelObject.transform);
 

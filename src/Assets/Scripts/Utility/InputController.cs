@@ -136,8 +136,7 @@ public class InputController : MonoBehaviour {
 	void OnGameLoad() {
 		activeStick = Statistics.instance.ActiveStickSetting;
 
-		string theEnumString = Statistics.instance.PCGamepadUITargetPlatform;
-		uiTargetPlatformPCGamepad = (UITargetPlatform)Enum.Parse(typeof(UITargetPlatform),theEnumString);
+		uiTargetPlatformPCGamepad = (UITargetPlatform)Enum.Parse(typeof(UITargetPlatform), Statistics.instance.PCGamepadUITargetPlatform);
 	}
 
 	void Update() {

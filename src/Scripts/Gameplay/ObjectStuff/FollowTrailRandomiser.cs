@@ -21,7 +21,7 @@ public class FollowTrailRandomiser : MonoBehaviour
 
         // set up trasform and add trails to transform list
         myTransform = transform;
-        for (int i = 1; i <= 5; i++) {
+        for (int i = 1; i <= amountOfTrails; i++) {
             trails.Add(myTransform.FindChild("Trail" + i));
         }
 
