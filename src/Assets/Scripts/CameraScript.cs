@@ -27,7 +27,7 @@ public class CameraScript : MonoBehaviour
 	private const float followEase = 0.1f;
 	private const float zoomEase = 0.08f;
 	private const float facingInfluence = 0.1f;
-	private const float shakeSize = 8f;			// in the original game's pixels
+	private const float shakeSize = 8f;			// in pixels (Helpers.CoronaNumber)
 	private const float quickShakeSize = 12f;
 	private const float shakeFade = 0.9f;		// per frame
 	private const float quickShakeFade = 0.7f;

@@ -12,7 +12,7 @@ public static class Helpers {
 		get { return Time.deltaTime * 60f; }
 	}
 
-	// a length in the original game's pixels, in world units
+	// a length in pixels, in world units
 	public static float CoronaNumber(float n) {
 		return n * DeveloperSettings.goldenNumber;
 	}
