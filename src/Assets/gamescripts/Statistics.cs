@@ -492,8 +492,6 @@ public class Statistics : MonoBehaviour
     {
         int parred = 0;
         
-        List<RunStatistic> stageStats = new List<RunStatistic>();
-        
         for( int i = 0; i < runStatistics.Count; i++ )
         {
             if (runStatistics[i].stageRun.x == _stage)
@@ -514,8 +512,6 @@ public class Statistics : MonoBehaviour
     public int GetTotalCollectableCount()
     {
         int gotCollectable = 0;
-        
-        List<RunStatistic> stageStats = new List<RunStatistic>();
         
         for( int i = 0; i < runStatistics.Count; i++ )
         {
@@ -550,8 +546,6 @@ public class Statistics : MonoBehaviour
     {
         int completed = 0;
         
-        List<RunStatistic> stageStats = new List<RunStatistic>();
-        
         for( int i = 0; i < runStatistics.Count; i++ )
         {
             if (runStatistics[i].stageRun.x == _stage)
@@ -585,8 +579,6 @@ public class Statistics : MonoBehaviour
     {
         int total = 0;
         
-        List<RunStatistic> stageStats = new List<RunStatistic>();
-        
         for( int i = 0; i < runStatistics.Count; i++ )
         {
             if (runStatistics[i].stageRun.y == 11)
@@ -604,8 +596,6 @@ public class Statistics : MonoBehaviour
     public int GetBonusRunsParred()
     {
         int total = 0;
-        
-        List<RunStatistic> stageStats = new List<RunStatistic>();
         
         for( int i = 0; i < runStatistics.Count; i++ )
         {
@@ -625,8 +615,6 @@ public class Statistics : MonoBehaviour
     {
         int total = 0;
         
-        List<RunStatistic> stageStats = new List<RunStatistic>();
-        
         for( int i = 0; i < runStatistics.Count; i++ )
         {
             if (runStatistics[i].stageRun.y == 13)
@@ -645,8 +633,6 @@ public class Statistics : MonoBehaviour
     {
         int total = 0;
 
-        List<RunStatistic> stageStats = new List<RunStatistic>();
-
         for (int i = 0; i < runStatistics.Count; i++)
         {
             if (runStatistics[i].stageRun.y == 12)
@@ -664,8 +650,6 @@ public class Statistics : MonoBehaviour
     public int GetTotalDeathCount()
     {
         int total = 0;
-        
-        List<RunStatistic> stageStats = new List<RunStatistic>();
         
         for( int i = 0; i < runStatistics.Count; i++ )
         {
@@ -776,7 +760,7 @@ public class Statistics : MonoBehaviour
         
         if (updateData.stageRun.x != 0)
         {
-            float newPercent = ((float)GetTotalRunsCompleted()/50f)*100;
+            float newPercent = (GetTotalRunsCompleted()/50f)*100;
             HopikoAchievements.instance.GameProgress(newPercent);
         }
         
@@ -845,8 +829,7 @@ public class Statistics : MonoBehaviour
 		}
 		else if (_runStatistic.stageRun.y == 13 && _runStatistic.Complete)
 		{
-            float time = _runStatistic.bestTime;
-            int msInt = Mathf.FloorToInt(time*1000);
+            int msInt = Mathf.FloorToInt(_runStatistic.bestTime*1000);
             Leaderboards.instance.SubmitNewLeaderboardScore( (int)_runStatistic.stageRun.x, msInt );
 		    
 			HopikoAchievements.SteamAchievement achiStage = (HopikoAchievements.SteamAchievement)Enum.Parse( typeof(HopikoAchievements.SteamAchievement), "ACHI_COMPLETE_SPEEDRUN_0" + _runStatistic.stageRun.x );
@@ -958,7 +941,6 @@ public class Statistics : MonoBehaviour
 
     void UnlockRuns( int stage, int completeRun )
     {
-        List<int> statIndices = new List<int>();
         List<Vector2> runs2Unlock = new List<Vector2>();
         bool foundStage2Unlock = false;
         
@@ -1053,8 +1035,6 @@ public class Statistics : MonoBehaviour
                         RunStatistic rS = runStatistics[i];
                         rS.unlocked = true;
                         runStatistics[i] = rS;
-                        
-                        statIndices.Add(i);
                     }
                     else
                     {

@@ -393,9 +393,8 @@ public class GameplayUI : MonoBehaviour
 	public string GetFormattedClock(float timeToFormat)
 	{
 		// Convert the timer to a readable format
-		float time = timeToFormat;
-		int intTime = Mathf.FloorToInt(time);
-		float miliSec = (time - intTime);
+		int intTime = Mathf.FloorToInt(timeToFormat);
+		float miliSec = (timeToFormat - intTime);
 		miliSec = Mathf.FloorToInt(miliSec * 100f);
 		int secs = intTime % 60;
 		int mins = (intTime - secs) / 60;
@@ -412,8 +411,7 @@ public class GameplayUI : MonoBehaviour
     public string GetFormattedClockHMS(float timeToFormat)
     {
         // Convert the timer to a readable format
-        float time = timeToFormat;
-        int intTime = Mathf.FloorToInt(time);
+        int intTime = Mathf.FloorToInt(timeToFormat);
         int secs = intTime % 60;
         int mins = ((intTime - secs) / 60) % 60;
         int hours = ((((intTime - secs) / 60) - mins) / 60);

@@ -49,7 +49,7 @@ public class FloaterManager : MonoBehaviour
             hopikoPositions[i] = gapBetween * i;
         }
 
-        for (int i = 0; i < 3; i++) {
+        for (int i = 0; i < amountOfHopikos; i++) {
             floaters[i] = myTransform.FindChild("Floater" + (i + 1));
             distances[i] = new Ease(Random.Range(minDis, maxDis));
         }    

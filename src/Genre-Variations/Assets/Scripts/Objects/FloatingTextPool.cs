@@ -46,7 +46,7 @@ public class FloatingTextPool : MonoBehaviour
     {
         for (int i = 0; i < 10; i++)
         {
-            GameObject temp = (GameObject)Instantiate(floatingTextPrefab, transform.position, Quaternion.identity);
+            GameObject temp = Instantiate(floatingTextPrefab, transform.position, Quaternion.identity);
 
             temp.transform.parent = transform;
             temp.GetComponentInChildren<TextMesh>().color = Color.clear;
