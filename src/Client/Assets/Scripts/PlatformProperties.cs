@@ -1,5 +1,4 @@
 using UnityEngine;
-using WellaTia;
 using System;
 
 public class PlatformProperties : MonoBehaviour
@@ -128,10 +127,10 @@ public class PlatformProperties : MonoBehaviour
 
   private Vector2 CalculateJumpPos()
   {
-    Vector2 platformPos = (Vector2)myTransform.localPosition;
+    Vector2 platformPos = myTransform.localPosition;
     float angle = Helpers.AngleOf(lastPos, platformPos);
     float platformVelocity = (Vector2.Distance(lastPos, platformPos) / 16.6666f) / lastDT;
-    float playerDist = Vector2.Distance((Vector2)player.localPosition, platformPos);
+    float playerDist = Vector2.Distance(player.localPosition, platformPos);
     float jumpForce = 75f * gn * ((15 * gn)) * GameVars.jumpMultiplier;
     float velocityMod = (playerDist / jumpForce) * 1000;
     return (platformPos + (Helpers.GetPower(angle, platformVelocity * velocityMod) * gn));
@@ -156,7 +155,7 @@ public class PlatformProperties : MonoBehaviour
       }
     }
 
-    lastPos = (Vector2)myTransform.localPosition;
+    lastPos = myTransform.localPosition;
 
     if(!Level.level.IsReplayMode)
     {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using WellaTia;
 using System.Collections.Generic;
 
 public class PlatformWaypoint : MonoBehaviour
@@ -26,7 +25,7 @@ public class PlatformWaypoint : MonoBehaviour
   public void Init(Transform waypointSpritesParent, int speed, Vector3[] points, Transform parent)
   {
     GameObject prefab = Level.level.FindLevelDataPrefab("WaypointLine");
-    line = (GameObject)Instantiate(prefab);
+    line = Instantiate(prefab);
     line.name = "line";
     line.transform.SetParent(waypointSpritesParent, false);
     line.transform.localPosition = new Vector3(0, 0, layerZ);
@@ -105,7 +104,7 @@ public class PlatformWaypoint : MonoBehaviour
   GameObject MakeSpinner()
   {
     GameObject prefab = Level.level.FindLevelDataPrefab("waypointSpinner");
-    GameObject obj = (GameObject)Instantiate(prefab);
+    GameObject obj = Instantiate(prefab);
     tk2dSprite[] sprites = obj.GetComponentsInChildren<tk2dSprite>();
     sprites[0].color = color1;
     sprites[1].color = color2;
@@ -172,8 +171,7 @@ public class PlatformWaypoint : MonoBehaviour
     dist /= DeveloperSettings.goldenNumber;
     Vector3 rot = new Vector3(0, 0, point.z);
     float playerSpeed = 15f;
-    float travelSpeed = waypointSpeed;
-    float time = ((playerSpeed * dist) / travelSpeed) / 1000;
+    float time = ((playerSpeed * dist) / waypointSpeed) / 1000;
 
     if(time > 0)
     {
@@ -209,13 +207,13 @@ public class PlatformWaypoint : MonoBehaviour
 
   private Vector2 CalculateJumpPos()
   {
-    Vector2 platformPos = (Vector2)myTransform.localPosition;
+    Vector2 platformPos = myTransform.localPosition;
 
     if(platformProperties != null)
     {
       float angle = Helpers.AngleOf(platformProperties.lastPos, platformPos);
       float platformVelocity = (Vector2.Distance(platformProperties.lastPos, platformPos) / 16.6666f) / lastDT;
-      float playerDist = Vector2.Distance((Vector2)player.localPosition, platformPos);
+      float playerDist = Vector2.Distance(player.localPosition, platformPos);
       float jumpForce = 75f * gn * ((10 * gn)) * GameVars.jumpMultiplier;
       float velocityMod = (playerDist / jumpForce) * 1000;
       return (platformPos + (Helpers.GetPower(angle, platformVelocity * velocityMod) * gn));

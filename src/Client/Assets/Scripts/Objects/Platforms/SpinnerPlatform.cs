@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using WellaTia;
 using System.Collections.Generic;
 
 public class SpinnerPlatform : PlatformProperties

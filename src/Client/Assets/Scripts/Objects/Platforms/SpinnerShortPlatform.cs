@@ -1,5 +1,4 @@
 using UnityEngine;
-using WellaTia;
 
 public class SpinnerShortPlatform : PlatformProperties
 {
