@@ -87,9 +87,7 @@ public class SpikeyEyeScript : MonoBehaviour
 
 		eyePupilTransform.localPosition = new Vector3(pupilPos.x, pupilPos.y, 0);
 
-		float temp = Mathf.Abs(pupilCap.y);
-
-		float p = temp / maxPupilY;
+		float p = Mathf.Abs(pupilCap.y) / maxPupilY;
 
 		float scale = minPupilScale + maxPupilScaleAdd - maxPupilScaleAdd * p;
 

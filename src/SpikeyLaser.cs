@@ -85,25 +85,25 @@ public class SpikeyLaser : MonoBehaviour {
 
 	void CheckLaserHit()
 	{
-		Vector2 start = Helpers.GetPower(transform.eulerAngles.z + 90, 150);
+		Vector2 end = Helpers.GetPower(transform.eulerAngles.z + 90, 150);
 		Vector2 pos = (Vector2)transform.localPosition + Helpers.GetPower(transform.eulerAngles.z + 90, 0.75f);
 		LinePosition0 = new Vector3(pos.x, pos.y, laserRendererDepth);
-		LinePosition1 = new Vector3(start.x, start.y, laserRendererDepth);
+		LinePosition1 = new Vector3(end.x, end.y, laserRendererDepth);
 
-		bool boxW = boxCollider2D.enabled;
-		if (boxW) 
+		bool colliderWasEnabled = boxCollider2D.enabled;
+		if (colliderWasEnabled) 
 		{
 			boxCollider2D.enabled = false;
 		}
 
-		RaycastHit2D hit = Physics2D.Raycast(pos, start.normalized, 150, ~layerMask, hitDepth - 0.1f, hitDepth + 0.1f);
+		RaycastHit2D hit = Physics2D.Raycast(pos, end.normalized, 150, ~layerMask, hitDepth - 0.1f, hitDepth + 0.1f);
 
-		if (boxW) 
+		if (colliderWasEnabled) 
 		{
 			boxCollider2D.enabled = true;
 		}
 
-		start += new Vector2(linePosition0.x, linePosition0.y);
+		end += new Vector2(linePosition0.x, linePosition0.y);
 		
 		if (hit.collider) 
 		{
@@ -159,7 +159,7 @@ public class SpikeyLaser : MonoBehaviour {
 			}
 		}else
 		{
-			LinePosition1 = new Vector3(start.x, start.y, laserRendererDepth);
+			LinePosition1 = new Vector3(end.x, end.y, laserRendererDepth);
 		}
 
 

@@ -155,7 +155,7 @@ public class SpikeyTurret : MonoBehaviour
 				return ammoPool[i];
 		}
 		//creating new ammo
-		GameObject go = Instantiate(ammoPrefab) as GameObject;
+		GameObject go = Instantiate(ammoPrefab);
 		go.transform.parent = ammoPoolParent;
 		Ammo newAmmo = go.GetComponent<Ammo>();
 		ammoPool.Add (newAmmo);

@@ -74,14 +74,14 @@ public class PlatformBounce : MonoBehaviour
 		if (storedSqrMag > 10 || isLeave)
 		{
 			//bouncing forwards, height stays same.
-			float direction1 = Helpers.AngleOf(storedVelo);
+			float bounceAngle = Helpers.AngleOf(storedVelo);
 
 			/*bouncing upwards, height lifts upwards.
 			* used when landing directly ontop of platform.
 			*/
 			if (direction != string.Empty)
 			{
-				direction1 = (this.gameObject.transform.eulerAngles.z) + ((direction == "top") ? (90) : (-90));	
+				bounceAngle = (this.gameObject.transform.eulerAngles.z) + ((direction == "top") ? (90) : (-90));	
 			}
 
 			float theDistance = (amountToMove * factor);
@@ -91,7 +91,7 @@ public class PlatformBounce : MonoBehaviour
 				theDistance = amountToMove;
 			}
 
-			Vector2 power = Helpers.GetPower(direction1, theDistance);
+			Vector2 power = Helpers.GetPower(bounceAngle, theDistance);
 			Vector3 storedPos = this.transform.position;
 
 			float smoothTime = 0.1f;
@@ -99,13 +99,13 @@ public class PlatformBounce : MonoBehaviour
 			Vector2 targetPosition = new Vector2(storedPos.x + power.x, storedPos.y + power.y);
 			Vector2 originalPosition = new Vector2(storedPos.x, storedPos.y);
 
-			GameObject waypointsObject = new GameObject();
-			platformProperties.bounceObject = waypointsObject;
+			GameObject bounceObject = new GameObject();
+			platformProperties.bounceObject = bounceObject;
 			GameObject movingObject = this.gameObject;
 
 			if (platformProperties.hasWaypoints)
 			{
-				movingObject = waypointsObject;
+				movingObject = bounceObject;
 
 				targetPosition = new Vector2 (power.x, power.y);
 				originalPosition = new Vector2 (0, 0);
@@ -122,7 +122,7 @@ public class PlatformBounce : MonoBehaviour
 														"y", originalPosition.y,
 														"oncomplete", "OnAnimationComplete"	)	);
 
-			GameObject.Destroy(waypointsObject, smoothTime + 0.1f);
+			GameObject.Destroy(bounceObject, smoothTime + 0.1f);
 		}
 	}
 		

@@ -107,7 +107,7 @@ public class PlatformExplode : MonoBehaviour
 			activating = true;
 			TimerManager.CreateTimer(Activate, initialDelay);
 
-			if ((bool)this.GetComponent<ExploderPlatform>())
+			if (this.GetComponent<ExploderPlatform>())
 			{
 				this.GetComponent<ExploderPlatform>().AnimateLayers();
 			}

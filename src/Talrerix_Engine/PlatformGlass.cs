@@ -41,19 +41,19 @@ public class PlatformGlass : MonoBehaviour
 	{
 		bc.isTrigger = false;
 
-		if ((bool)this.GetComponent<LongGlassPlatform>())
+		if (this.GetComponent<LongGlassPlatform>())
 		{
 			this.GetComponent<LongGlassPlatform>().ChangeAllLayerColors("glassGlow");
 		}
-		else if ((bool)this.GetComponent<ShortGlassPlatform>())
+		else if (this.GetComponent<ShortGlassPlatform>())
 		{
 			this.GetComponent<ShortGlassPlatform>().ChangeAllLayerColors("glassGlow");
 		}
-		else if ((bool)this.GetComponent<LongGlassPlatformSided>())
+		else if (this.GetComponent<LongGlassPlatformSided>())
 		{
 			this.GetComponent<LongGlassPlatformSided>().ChangeAllLayerColors("glassGlow");
 		}
-		else if ((bool)this.GetComponent<ShortGlassPlatformSided>())
+		else if (this.GetComponent<ShortGlassPlatformSided>())
 		{
 			this.GetComponent<ShortGlassPlatformSided>().ChangeAllLayerColors("glassGlow");
 		}
@@ -86,19 +86,19 @@ public class PlatformGlass : MonoBehaviour
 
 		exitPlatform = false;
 
-		if ((bool)this.GetComponent<LongGlassPlatform>())
+		if (this.GetComponent<LongGlassPlatform>())
 		{
 			this.GetComponent<LongGlassPlatform>().ChangeAllLayerColors("glass");
 		}
-		else if ((bool)this.GetComponent<ShortGlassPlatform>())
+		else if (this.GetComponent<ShortGlassPlatform>())
 		{
 			this.GetComponent<ShortGlassPlatform>().ChangeAllLayerColors("glass");
 		}
-		else if ((bool)this.GetComponent<LongGlassPlatformSided>())
+		else if (this.GetComponent<LongGlassPlatformSided>())
 		{
 			this.GetComponent<LongGlassPlatformSided>().ChangeAllLayerColors("glass");
 		}
-		else if ((bool)this.GetComponent<ShortGlassPlatformSided>())
+		else if (this.GetComponent<ShortGlassPlatformSided>())
 		{
 			this.GetComponent<ShortGlassPlatformSided>().ChangeAllLayerColors("glass");
 		}

@@ -4,7 +4,7 @@ public class OnOffPlatform : PlatformProperties
 {
 	Color[] platformColors;
 	tk2dSprite[] platformLayers = new tk2dSprite[2];
-	public float a = 0.5f;
+	public float alpha = 0.5f;
 
 	void Awake()
 	{
@@ -21,20 +21,20 @@ public class OnOffPlatform : PlatformProperties
 		platformLayers[1].color = invisible ? ColorSchemes.colorSchemes.GetColor("platformLayer01", false) : ColorSchemes.colorSchemes.GetColor("platformLayer03", false);
 		platformLayers[2].color = invisible ? Color.white: ColorSchemes.colorSchemes.GetColor("platformLayer03", false);
 
-		Helpers.SpriteAlpha(platformLayers[0], a);
-		Helpers.SpriteAlpha(platformLayers[1], a);
-		Helpers.SpriteAlpha(platformLayers[2], a);
+		Helpers.SpriteAlpha(platformLayers[0], alpha);
+		Helpers.SpriteAlpha(platformLayers[1], alpha);
+		Helpers.SpriteAlpha(platformLayers[2], alpha);
 	}
 
 	public void SpriteAlpha()
 	{
-		if (a <= 1f)
+		if (alpha <= 1f)
 		{
-			a = Mathf.Min(1f, a + (Time.deltaTime * 1f) );
+			alpha = Mathf.Min(1f, alpha + (Time.deltaTime * 1f) );
 
-			Helpers.SpriteAlpha(platformLayers[0], a);
-			Helpers.SpriteAlpha(platformLayers[1], a);
-			Helpers.SpriteAlpha(platformLayers[2], a);
+			Helpers.SpriteAlpha(platformLayers[0], alpha);
+			Helpers.SpriteAlpha(platformLayers[1], alpha);
+			Helpers.SpriteAlpha(platformLayers[2], alpha);
 		}
 	}
 
@@ -49,9 +49,9 @@ public class OnOffPlatform : PlatformProperties
 		platformLayers[1].color = Color.Lerp( BkgBlurAndGradient.instance.GradientEndColor, ColorSchemes.colorSchemes.GetColor("platformLayer01", false), lerp );
 		platformLayers[2].color = Color.Lerp( BkgBlurAndGradient.instance.GradientEndColor, Color.white, lerp );
 	
-		a = 0.5f;
-		Helpers.SpriteAlpha(platformLayers[0], a);
-		Helpers.SpriteAlpha(platformLayers[1], a);
-		Helpers.SpriteAlpha(platformLayers[2], a);
+		alpha = 0.5f;
+		Helpers.SpriteAlpha(platformLayers[0], alpha);
+		Helpers.SpriteAlpha(platformLayers[1], alpha);
+		Helpers.SpriteAlpha(platformLayers[2], alpha);
 	}
 }

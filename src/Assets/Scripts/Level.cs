@@ -178,7 +178,7 @@ public class Level : MonoBehaviour
             currentRunLevelObjects.Add(newLevelObjects);
 
             var lightShaftPrefab = FindLevelDataPrefab("LightShafts");
-			var lightShaft = (GameObject)Instantiate(lightShaftPrefab);
+			var lightShaft = Instantiate(lightShaftPrefab);
             lightShafts.Add(lightShaft);
             Transform lightShaftTransform = lightShaft.transform;
             lightShaftTransform.parent = newLevelObjects.levelObject.transform;
@@ -211,10 +211,9 @@ public class Level : MonoBehaviour
         if (_stage != 0)
         {
             inGameBkgLevel = new LevelObjects();
-            LevelObjects levelToLoad = new LevelObjects();
-            levelToLoad = currentRunLevelObjects[UnityEngine.Random.Range(1, 3)];
+            LevelObjects levelToLoad = currentRunLevelObjects[UnityEngine.Random.Range(1, 3)];
 
-            inGameBkgLevel.levelObject = (GameObject)Instantiate(levelToLoad.levelObject);
+            inGameBkgLevel.levelObject = Instantiate(levelToLoad.levelObject);
             inGameBkgLevel.levelObject.name += " (Background Level)";
             Destroy(inGameBkgLevel.levelObject.transform.FindChild("endPoint1").gameObject);
 
@@ -323,7 +322,7 @@ public class Level : MonoBehaviour
 
 
         var lightShaftPrefab = FindLevelDataPrefab("LightShafts");
-        var lightShaft = (GameObject)Instantiate(lightShaftPrefab);
+        var lightShaft = Instantiate(lightShaftPrefab);
         lightShafts.Add(lightShaft);
         Transform lightShaftTransform = lightShaft.transform;
         lightShaftTransform.parent = runParent.transform;
@@ -353,11 +352,11 @@ public class Level : MonoBehaviour
         {
             var tempColors = (string)stagesData[Mathf.Clamp(_stage - 1, 0, 4)][_run - 1]["color"];
 
-            int tempHI = 10;
+            int hardcoreRunIndex = 10;
 
             if (hardcoreMode)
             {
-                tempColors = (string)stagesData[Mathf.Clamp(_stage - 1, 0, 4)][tempHI]["color"];
+                tempColors = (string)stagesData[Mathf.Clamp(_stage - 1, 0, 4)][hardcoreRunIndex]["color"];
             }
 
             ColorSchemes.colorSchemes.SetColorScheme(tempColors, "stage0" + Mathf.Clamp(_stage, 1, 5));
@@ -422,7 +421,7 @@ public class Level : MonoBehaviour
             }
             else
             {
-                var nextObject = (GameObject)Instantiate(FindLevelDataPrefab(objectName));
+                var nextObject = Instantiate(FindLevelDataPrefab(objectName));
                 nextObject.name = objectName;
 
                 if (nextObject == null)
@@ -468,16 +467,16 @@ public class Level : MonoBehaviour
                     var posY = data[b]["p"][1].AsFloat * -1f * gn + positionOffset.y;
                     var posZ = (DeveloperSettings.GetLayerZ(objectName));
 
-                    Vector2 posYShift = Vector2.zero;
+                    Vector2 startVelocity = Vector2.zero;
 
-                    posYShift.x = data[b]["v"][0].AsFloat;
-                    posYShift.y = -data[b]["v"][1].AsFloat;
+                    startVelocity.x = data[b]["v"][0].AsFloat;
+                    startVelocity.y = -data[b]["v"][1].AsFloat;
 
                     if (nextObject.GetComponent<PlatformProperties>())
                     {
-                        nextObject.GetComponent<PlatformProperties>().startVelocity = posYShift * gn;
+                        nextObject.GetComponent<PlatformProperties>().startVelocity = startVelocity * gn;
 
-                        if (posYShift != Vector2.zero)
+                        if (startVelocity != Vector2.zero)
                         {
                             nextObject.GetComponent<PlatformProperties>().canBounce = false;
                         }
@@ -485,7 +484,6 @@ public class Level : MonoBehaviour
 
                     if (isBG)
                     {
-                        var rb = nextObject.GetComponent<Rigidbody2D>();
                         var bc = nextObject.GetComponent<BoxCollider2D>();
 
                         if (bc != null)
@@ -522,8 +520,7 @@ public class Level : MonoBehaviour
                     {
                         nextObjectTransform.localRotation = Quaternion.Euler(new Vector3(0.0f, 0.0f, rot));
                         nextObjectTransform.localPosition = new Vector3(posX, posY, (DeveloperSettings.GetLayerZ(objectName)));
-                        float shapeScale = 215.0f;
-                        nextObjectTransform.localScale = new Vector3(shapeScale, 215.0f, 40.0f);
+                        nextObjectTransform.localScale = new Vector3(215.0f, 215.0f, 40.0f);
 
                     }
                     else 
@@ -638,17 +635,15 @@ public class Level : MonoBehaviour
 
     private void CreateCurrentLevelPlayer()
     {
-        var getPlayer = FindLevelDataPrefab("player1");
+        var playerPrefab = FindLevelDataPrefab("player1");
 
-        var nextPlayer = (GameObject)Instantiate(getPlayer);
+        var nextPlayer = Instantiate(playerPrefab);
 
         Transform playerTransform = nextPlayer.transform;
 
         playerTransform.SetParent(currentRunLevelObjects[currentLevel - 1].levelObject.transform, false);
 
-        Vector3 posDif = currentRunLevelObjects[currentLevel - 1].playerStartingPos;
-
-        playerTransform.localPosition = posDif;
+        playerTransform.localPosition = currentRunLevelObjects[currentLevel - 1].playerStartingPos;
         LevelObjects editLevel = currentRunLevelObjects[currentLevel - 1];
         editLevel.levelPlayer = nextPlayer;
         currentRunLevelObjects[currentLevel - 1] = editLevel;
@@ -1543,7 +1538,7 @@ public class Level : MonoBehaviour
             currentRunLevelObjects[a].levelObject.BroadcastMessage("Transitioning", 0, SendMessageOptions.DontRequireReceiver);
         }
 
-        transitionMatLerpBetweenValues = new Vector2((float)((level.CurrentLevel - 1) * 4), (float)((level.CurrentLevel - 1) * 4 + 2));
+        transitionMatLerpBetweenValues = new Vector2((level.CurrentLevel - 1) * 4, (level.CurrentLevel - 1) * 4 + 2);
         lerpActive = true;
     }
 

@@ -104,7 +104,7 @@ public class PlatformOnOff : MonoBehaviour
 		onOffPlat.SetSprite(1, "platformOnOffLayer02");
 		onOffPlat.SetSprite(2, "platformOnOffLayer03");
 		onOffPlat.SetPlatformColors(true);
-		onOffPlat.a = 0.5f;
+		onOffPlat.alpha = 0.5f;
 
 		readyToBeGrabbed = false;
 	}

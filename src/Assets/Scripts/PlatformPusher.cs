@@ -42,7 +42,7 @@ public class PlatformPusher : MonoBehaviour
 			Destroy(trail);
 		}
 
-		trail = Instantiate(trailPrefab) as GameObject;
+		trail = Instantiate(trailPrefab);
 		trail.transform.SetParent(transform, false);
 		trail.transform.localPosition = new Vector3(0f, 0f, 1f);
 		trailParticle = trail.GetComponent<ParticleSystem>();

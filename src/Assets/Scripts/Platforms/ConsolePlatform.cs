@@ -22,9 +22,9 @@ public class ConsolePlatform : PlatformProperties {
 		platformExplode.onExplode += OnExplode;
 
 		// Instantiate lightcontroller
-		GameObject l1 = Instantiate(lightControllerPrefab) as GameObject; // instantiate
+		GameObject l1 = Instantiate(lightControllerPrefab); // instantiate
 		l1.transform.SetParent(transform,false);
-		GameObject l2 = Instantiate(lightControllerPrefab) as GameObject; // instantiate
+		GameObject l2 = Instantiate(lightControllerPrefab); // instantiate
 		l2.transform.SetParent(transform,false);
 
 		float xPos = isShort ? 1.2f : 2.61f;
