@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Language, colours, music, input glyphs and feedback (jobs J25-J29, J32, J34) in the demo menu's runs:
+/// <summary>Language, colours, music, input glyphs and feedback in the demo menu's runs:
 /// run 1 is stage 1 run 4 (a start platform at x 0, a second one at x 8, the end point at x 16), run 4 is stage 2
 /// run 8 (the same layout in the "stage02" colours; its level 2 is level data 3).</summary>
 public class FeedbackTests : World

@@ -49,9 +49,9 @@ public class GameplayClassTests : World
 		Transform player = Level.level.CurrentPlayer.transform;
 		Vector3 before = player.position;
 
-		Input.SetAxis ("Keyboard LeftStickHorizontal", 1f);	// aim right and let go: a jump
+		Input.SetAxis (Horizontal, 1f);	// aim right and let go: a jump
 		Engine.Seconds (0.2f);
-		Input.SetAxis ("Keyboard LeftStickHorizontal", 0f);
+		Input.SetAxis (Horizontal, 0f);
 		Engine.Seconds (1f);
 		Vector3 camera = Camera.main.transform.position;
 		Assert.True (Vector2.Distance (before, player.position) > 0.5f);

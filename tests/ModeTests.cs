@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Issue 12: the tutorial run, hardcore and speedrun (behind the demo gate) with the speedrun leaderboard, and replays.
+// The tutorial run, hardcore and speedrun (behind the demo gate) with the speedrun leaderboard, and replays.
 public class ModeTests : World
 {
 	static void Jump (PlayerScript player, float angle) {

@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-/// <summary>Each platform kind and hazard (jobs J9, J10) met in a shipped level: the level is started as a demo run
+/// <summary>Each platform kind and hazard met in a shipped level: the level is started as a demo run
 /// whose levels are all that one (DeveloperSettings.autoStartStageRun and forceLoadLevel), and played with jumps.</summary>
 public class PlatformTests : World
 {

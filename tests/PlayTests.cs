@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Playing a level (jobs J4, J6, J7, J13): the demo menu's second run, stage 1 run 4, whose level 1 is a
+/// <summary>Playing a level: the demo menu's second run, stage 1 run 4, whose level 1 is a
 /// start platform at x 0, a second platform at x 8 and the end point at x 16, all at y -6 or so.</summary>
 public class PlayTests : World
 {
@@ -58,7 +58,7 @@ public class PlayTests : World
 	public void OfTwoPlatformsInReachTheClosestIsGrabbedAndTakesTheLanding () {
 		PlayerScript player = StartDemoRun (1);
 		PlatformProperties next = Object.FindObjectsOfType<PlatformProperties> ().First (p => p.transform.parent.gameObject == Level.level.CurrentLevelObject && Mathf.Abs (p.transform.position.x - 8f) < 0.5f);
-		PlatformProperties above = ((GameObject)Object.Instantiate (next.gameObject)).GetComponent<PlatformProperties> ();
+		PlatformProperties above = Object.Instantiate (next.gameObject).GetComponent<PlatformProperties> ();
 		above.transform.SetParent (next.transform.parent);
 		above.transform.position = next.transform.position + new Vector3 (0f, 2.5f, 0f);	// the flight passes between the two, nearer this one
 

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Finishing levels and runs (jobs J8, J11, J12, J13, J31) on the demo menu's second run, stage 1 run 4:
+/// <summary>Finishing levels and runs on the demo menu's second run, stage 1 run 4:
 /// levels 1, 2 (a gameboy in the first jump's path), 3, 4 and 6 of levelData.json. Jumps go through
 /// PlayerScript.AttemptJump; the stick path is PlayTests'.</summary>
 public class RunTests : World

@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>The menu screens (jobs J20-J23, J30), opened from HopikoMenu as a person does: pad buttons and the
+/// <summary>The menu screens, opened from HopikoMenu as a person does: pad buttons and the
 /// mouse on the items (one canvas unit is one screen pixel from the centre of the 1920 x 1080 screen).</summary>
 public class ScreenTests : World
 {

@@ -49,7 +49,7 @@ public class StatisticsTests : World
 			Assert.Equal (music, AudioManager.audioManager.MusicVolume);
 			Assert.Equal (flash, ScreenFlash.screenFlash.ScreenFlashSetting);
 			Assert.Equal (stick, InputController.ActiveStickName);
-			Assert.Equal (glyphs, InputController.PCGamepadUITargetPlatform);	// jobs.md 5.2 item 10
+			Assert.Equal (glyphs, InputController.PCGamepadUITargetPlatform);
 		});
 	}
 
@@ -113,7 +113,7 @@ public class StatisticsTests : World
 		File.WriteAllBytes (Path.Combine (remote, "HoPiKo.txt"), new byte[0]);
 		BehindTheDemoGate (() => {
 			LoadGameplay ();
-			Assert.Equal (5 * 13 + 1, Statistics.instance.runStatistics.Count);	// jobs.md 5.2 item 12
+			Assert.Equal (5 * 13 + 1, Statistics.instance.runStatistics.Count);
 			Assert.True (Unlocked (0, 1) && !Unlocked (1, 1));
 			// OnGameLoaded makes 20 background particles; more come when all are in flight
 			Assert.True (BackgroundParticleManager.instance.transform.Cast<Transform> ().Count () >= 20);

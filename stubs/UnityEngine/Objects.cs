@@ -309,7 +309,7 @@ namespace UnityEngine
 		public void Translate (Vector3 translation) { position = position + rotation * translation; }
 		public void Translate (float x, float y, float z) { Translate (new Vector3 (x, y, z)); }
 
-		// A child that the scene composition does not hold is handed out as a blank placeholder (see DESIGN.md).
+		// A child that the scene composition does not hold is handed out as a blank placeholder.
 		public Transform Find (string path) {
 			Transform current = this;
 			foreach (string part in path.Split ('/')) {
