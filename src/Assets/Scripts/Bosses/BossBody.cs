@@ -189,8 +189,7 @@ public class BossBody : MonoBehaviour
 			Vector2 pos = Helpers.GetPower(angle, magnitude);
 			bodyInner.transform.position = new Vector3(pos.x, pos.y, 0);
 
-			float randV = UnityEngine.Random.Range(-2, 2);
-			float ang = randV;
+			float ang = UnityEngine.Random.Range(-2, 2);
 
 			Helpers.TransformRotation(bodyInner, ang);
 		}

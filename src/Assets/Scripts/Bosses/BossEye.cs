@@ -317,14 +317,14 @@ public class BossEye : MonoBehaviour
 
 	void EyeBlink(int times)
 	{
-		int[] a = { 1, 1, 1, 2, 3 };
+		int[] blinkCounts = { 1, 1, 1, 2, 3 };
 
-		int index = a[UnityEngine.Random.Range(0, a.Length)];
+		int blinks = blinkCounts[UnityEngine.Random.Range(0, blinkCounts.Length)];
 		
 		blinkOn = !blinkOn;
 		ShowEye();
 
-		TimerManager.CreateTimer(StopBlink, 100, ((index * 2) - 1));
+		TimerManager.CreateTimer(StopBlink, 100, ((blinks * 2) - 1));
 	}
 
 	void CheckBlink()

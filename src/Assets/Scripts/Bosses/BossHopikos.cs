@@ -53,7 +53,7 @@ public class BossHopikos : MonoBehaviour
 	
 	private void setBodyDistance()
 	{
-		int index = UnityEngine.Random.Range (0, 3);
+		int index = UnityEngine.Random.Range (0, amountOfHopikos);
 		float distance = UnityEngine.Random.Range(minDis, maxDis);
 
 		bodyDistances [index].Actual = distance;

@@ -138,7 +138,7 @@ public class DataLineManager : MonoBehaviour {
 			}
 			
 			for (int i = 0; i < newSpriteCount; i++) {
-				GameObject spriteObject = (GameObject)Instantiate (prefab);
+				GameObject spriteObject = Instantiate (prefab);
 				spriteObject.name = "Data Line " + newDataLine.sprites.Count;
 				spriteObject.transform.parent = newDataLine.sprites.Count > 0 ? newDataLine.sprites[newDataLine.sprites.Count - 1].transform : this.transform;
 				spriteObject.transform.localScale = newDataLine.sprites.Count > 0 ? Vector3.one : new Vector3 (newDataLine.scale, newDataLine.scale, 1f);

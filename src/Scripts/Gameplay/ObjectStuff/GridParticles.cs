@@ -160,10 +160,6 @@ public class GridParticles : MonoBehaviour
         dir.x = Mathf.Round(dir.x);
         dir.y = Mathf.Round(dir.y);
 
-        Vector2 newPos = pos;
-        newPos.x = Mathf.Round(newPos.x / gridSize);
-        newPos.y = Mathf.Round(newPos.y / gridSize);
-
         ActivatePixelWithDirection(pos + dir, angle, life);
     }
 
@@ -177,11 +173,11 @@ public class GridParticles : MonoBehaviour
                     continue;
 
                 if(Random.value > 0.85f) {
-                    Vector2 angleOfPixel;
-                    angleOfPixel.x = localPlayerPos.x + i;
-                    angleOfPixel.y = localPlayerPos.y + j;
+                    Vector2 pixelPos;
+                    pixelPos.x = localPlayerPos.x + i;
+                    pixelPos.y = localPlayerPos.y + j;
 
-                    ActivatePixel(angleOfPixel);
+                    ActivatePixel(pixelPos);
                 }
             }
         }
@@ -197,23 +193,23 @@ public class GridParticles : MonoBehaviour
                 if (i == 0 && j == 0)
                     continue;
 
-                Vector2 angleOfPixel;
-                angleOfPixel.x = pos.x + i;
-                angleOfPixel.y = pos.y + j;
+                Vector2 pixelPos;
+                pixelPos.x = pos.x + i;
+                pixelPos.y = pos.y + j;
 
-                float angleDiff = Helpers.SmallestAngleDiff(Helpers.AngleOf(pos, angleOfPixel), rot - 90);
+                float angleDiff = Helpers.SmallestAngleDiff(Helpers.AngleOf(pos, pixelPos), rot - 90);
 
                 if (typeOfFlow == 1) {
                     if (angleDiff >= -80 && angleDiff <= 80) {
-                        ActivatePixelWithDirection(angleOfPixel * gridSize, rot - 90, initialLife);
+                        ActivatePixelWithDirection(pixelPos * gridSize, rot - 90, initialLife);
                     }
 
                 } else if (typeOfFlow == 2) {
                     if (angleDiff >= -80 && angleDiff <= 80) {
                         if(angleDiff < 0) {
-                            ActivatePixelWithDirection(angleOfPixel * gridSize, rot + 180, initialLife);
+                            ActivatePixelWithDirection(pixelPos * gridSize, rot + 180, initialLife);
                         } else {
-                            ActivatePixelWithDirection(angleOfPixel * gridSize, rot, initialLife);
+                            ActivatePixelWithDirection(pixelPos * gridSize, rot, initialLife);
                         }
                        
                     }

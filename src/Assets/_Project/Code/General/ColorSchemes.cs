@@ -40,8 +40,6 @@ public class ColorSchemes : MonoBehaviour {
 	public Color GetColor (string name, bool fromDefaultColorScheme = false) {
 		if (DeveloperSettings.randomColor) { return new Color (UnityEngine.Random.value, UnityEngine.Random.value, UnityEngine.Random.value, 1f); }
 
-		XElement[] colors = fromDefaultColorScheme ? defaultStageColors : stageColors;
-		
 		for (int i = 0; i < (fromDefaultColorScheme ? defaultStageColors.Length : stageColors.Length); i++) {
 			if ((fromDefaultColorScheme ? defaultStageColors[i].Name : stageColors[i].Name) == name) {
 				Color newColor = ConvertStringRGBToColor ((fromDefaultColorScheme ? defaultStageColors[i].Value : stageColors[i].Value), name, fromDefaultColorScheme);
